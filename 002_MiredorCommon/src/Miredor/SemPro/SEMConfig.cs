@@ -29,6 +29,11 @@ namespace Miredor.SemPro
         /// 日志级别：DEBUG、INFO、WARN、ERROR
         /// </summary>
         public static string LogLevel { get; set; } = "WARN";
+
+        /// <summary>
+        /// 版本类型
+        /// </summary>
+        public static string ProVersion { get; set; } = "QH360Pro";
         #endregion
 
         #region 链接

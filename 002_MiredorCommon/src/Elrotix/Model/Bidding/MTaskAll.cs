@@ -1,0 +1,56 @@
+using System.ComponentModel;
+
+namespace Elrotix.Model.Bidding
+{
+    /// <summary>
+    /// 竞价监控列表的一行：任务与它的竞价
+    /// </summary>
+    public class MTaskAll : INotifyPropertyChanged
+    {
+        private bool isChecked;
+
+        /// <summary>
+        /// 勾选，与列表的选中同步
+        /// </summary>
+        public bool IsChecked
+        {
+            get { return isChecked; }
+            set
+            {
+                isChecked = value;
+                if (PropertyChanged != null)
+                {
+                    PropertyChanged(this, new PropertyChangedEventArgs("IsChecked"));
+                }
+            }
+        }
+
+        public string Taskuuid { get; set; }
+
+        public string Biddinguuid { get; set; }
+
+        public string ServiceId { get; set; }
+
+        public long CampaignId { get; set; }
+
+        public long GroupId { get; set; }
+
+        public long KeywordId { get; set; }
+
+        public string Keyword { get; set; }
+
+        public EBiddingWays Ways { get; set; }
+
+        public EBiddingPause BiddingPause { get; set; }
+
+        public EBiddingStatus BiddingStatus { get; set; }
+
+        public int CurrentPostion { get; set; }
+
+        public int CurrentRank { get; set; }
+
+        public double CurrentPrice { get; set; }
+
+        public event PropertyChangedEventHandler PropertyChanged;
+    }
+}
