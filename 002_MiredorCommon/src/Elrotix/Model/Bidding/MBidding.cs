@@ -125,6 +125,41 @@ namespace Elrotix.Model.Bidding
     }
 
     /// <summary>
+    /// 任务日志：一轮出价
+    /// </summary>
+    public class MTaskLog
+    {
+        public string Taskuuid { get; set; }
+
+        /// <summary>
+        /// 任务开始时间
+        /// </summary>
+        public DateTime AddDate { get; set; }
+
+        /// <summary>
+        /// 本轮时间
+        /// </summary>
+        public DateTime Date { get; set; }
+
+        /// <summary>
+        /// 本轮出价前的价格
+        /// </summary>
+        public double CurrentPrice { get; set; }
+
+        /// <summary>
+        /// 本轮出价
+        /// </summary>
+        public double GetPrice { get; set; }
+
+        /// <summary>
+        /// 位置，取值同 ADPostion.PostionType
+        /// </summary>
+        public int Post { get; set; }
+
+        public int Ranking { get; set; }
+    }
+
+    /// <summary>
     /// 排名查询结果
     /// </summary>
     public class MADPostion
