@@ -1,4 +1,4 @@
-// Stand-in for the 360 search-ads API (not the real service). Listens on 127.0.0.1 only;
+// Stand-in for the 360 search-ads API and the maker's own service (not the real services). Listens on 127.0.0.1 only;
 // state lives in memory, seeded from a JSON file.
 using System;
 using System.IO;
@@ -7,6 +7,7 @@ using Microsoft.AspNetCore.Hosting;
 using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 using ApiServer.QH360;
+using ApiServer.Service;
 
 namespace ApiServer
 {
@@ -31,7 +32,7 @@ namespace ApiServer
                 }
             }
             WebApplication app = Start(seedPath, port);
-            Console.WriteLine("360 API stand-in on http://127.0.0.1:" + port + "/ seeded from " + seedPath);
+            Console.WriteLine("360 API and service stand-in on http://127.0.0.1:" + port + "/ seeded from " + seedPath);
             app.WaitForShutdown();
         }
 
@@ -48,8 +49,9 @@ namespace ApiServer
             builder.WebHost.UseUrls("http://127.0.0.1:" + port);
             builder.Logging.SetMinimumLevel(LogLevel.Warning);
             WebApplication app = builder.Build();
-            // 360推广接口；服务端（授权、更新、反馈）的路由以后在这里一并挂上
+            // 360推广接口，和服务端（授权、令牌、更新、反馈）
             QH360Routes.Map(app, QH360State.Load(seedPath));
+            ServiceRoutes.Map(app, ServiceState.Load(seedPath));
             app.Start();
             return app;
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Text.Json.Serialization;
 using Elrotix.API.QH360.SDK.Common;
 using Elrotix.API.QH360.SDK.Model;
 
@@ -39,5 +40,31 @@ namespace Elrotix.API.QH360.SDK.API
             expireTime = time ?? DateTime.MinValue;
             return result;
         }
+
+        #region 程序更新
+        /// <summary>
+        /// 服务端发布的最新版本（MyProServer.CheckUpdate 读取）
+        /// </summary>
+        public class ToolCheckUpdate
+        {
+            /// <summary>
+            /// 最新版本号
+            /// </summary>
+            [JsonPropertyName("version")]
+            public string UpateVesion { get; set; }
+
+            /// <summary>
+            /// 是否强制更新
+            /// </summary>
+            [JsonPropertyName("force")]
+            public bool IsForceUpdate { get; set; }
+
+            /// <summary>
+            /// 更新包下载地址
+            /// </summary>
+            [JsonPropertyName("downloadUrl")]
+            public string DownLoadUrl { get; set; }
+        }
+        #endregion
     }
 }

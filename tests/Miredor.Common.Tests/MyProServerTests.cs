@@ -1,0 +1,89 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using Elrotix.Bll;
+using Elrotix.Log;
+using Elrotix.Model.Enum.Base;
+using Microsoft.AspNetCore.Builder;
+using Miredor.BLL;
+using Miredor.Model;
+using Miredor.SemPro;
+using Xunit;
+using static Elrotix.API.QH360.SDK.API.APITool;
+
+namespace Miredor.Common.Tests
+{
+    /// <summary>
+    /// The service stand-in on its own port; ServiceBaseUrl and DataPath (a temporary folder) point at it.
+    /// The collection runs alone, so no other test sees these static settings change.
+    /// </summary>
+    public class ServiceFixture : IDisposable
+    {
+        readonly WebApplication app;
+        readonly string oldServiceUrl = SEMConfig.ServiceBaseUrl, oldDataPath = SEMConfig.DataPath;
+
+        public ServiceFixture()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            app = ApiServer.Program.Start(Path.Combine(AppContext.BaseDirectory, "seed.json"), port);
+            SEMConfig.ServiceBaseUrl = "http://127.0.0.1:" + port + "/service/";
+            SEMConfig.DataPath = Path.Combine(Path.GetTempPath(), "semservice-" + Guid.NewGuid().ToString("N"));
+        }
+
+        public void Dispose()
+        {
+            app.StopAsync().GetAwaiter().GetResult();
+            SEMConfig.ServiceBaseUrl = oldServiceUrl;
+            SEMConfig.DataPath = oldDataPath;
+        }
+    }
+
+    [CollectionDefinition("Service", DisableParallelization = true)]
+    public class ServiceCollection : ICollectionFixture<ServiceFixture>
+    {
+    }
+
+    [Collection("Service")]
+    public class MyProServerTests
+    {
+        [Fact]
+        public void LicenceCheckLeavesTheUserATrialUser()
+        {
+            ModelUser user = new ModelUser { AccountID = 1001, UserName = "qh_direct_a", Accountuuid = Guid.NewGuid().ToString() };
+            AppData.QH360ClientUserManag.AddUser(user);
+            AppGlobal.SetCurrentUser(user);
+            AppData.GetCurrentUser().Use = BaseEnum.UseType.Pro;
+            new MyProServer().BeginUserLoginCheck();
+            Assert.Equal(BaseEnum.UseType.ProTry, AppData.GetCurrentUser().Use);
+        }
+
+        [Fact]
+        public void UpdateCheckReportsTheSeedVersionAsNewerThanAnOlderOne()
+        {
+            ToolCheckUpdate info;
+            Assert.Null(new MyProServer().CheckUpdate(out info).Failures);
+            Assert.True(MyProServer.HasNewVersion(info.UpateVesion, "1.0.0"));
+            Assert.False(MyProServer.HasNewVersion(info.UpateVesion, info.UpateVesion));
+            using (HttpClient client = new HttpClient())
+            using (HttpResponseMessage file = client.Send(new HttpRequestMessage(HttpMethod.Get, info.DownLoadUrl)))
+            {
+                Assert.True(file.Content.Headers.ContentLength > 0);
+            }
+        }
+
+        [Fact]
+        public void EachFeedbackGetsANewNumber()
+        {
+            MyLog.Bll.Print.Error("反馈测试");
+            long first, second;
+            Assert.Null(new MyProServer().SendLog(1, ThriftReportType.Other, "竞价没有执行", out first).Failures);
+            Assert.Null(new MyProServer().SendLog(4, ThriftReportType.BiddingAdRelate, "ID对不上", out second).Failures);
+            Assert.True(first > 0 && second > first);
+        }
+    }
+}
