@@ -5,7 +5,7 @@ using System.Windows.Input;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
 
-namespace Pro.SoftWare.Control
+namespace Miredor.SoftWare.WPF.Control.UserWindow
 {
     /// <summary>
     /// Dialog window styled from resources, with its own title bar buttons, dragging by the title

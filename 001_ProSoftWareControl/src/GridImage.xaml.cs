@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
-using Pro.Model.Enum;
 
 namespace Pro.SoftWare.Control
 {
@@ -14,10 +13,10 @@ namespace Pro.SoftWare.Control
 
 
         /// <summary>
-        /// Pack-URI prefix into the Pro.Theme assembly's Resources folder; every icon name below is
+        /// Pack-URI prefix into this library's src/Resources folder; every icon name below is
         /// appended to it and loaded as a relative Uri.
         /// </summary>
-        private string imagePath = "/Pro.Theme;component/Resources/";
+        private string imagePath = "/Miredor.SoftWare.WPF.Control;component/src/Resources/";
 
         private const string star_yellow = "icon_star_yellow.png";
 
@@ -219,19 +218,19 @@ namespace Pro.SoftWare.Control
             {
                 // Any int casts to the enum without checking, so unnamed values fall to the
                 // default case and show no icon.
-                Pro.Model.Enum.BaiduEnum.OnlineType val = (Pro.Model.Enum.BaiduEnum.OnlineType)star;
+                Elrotix.Model.Enum.BaiduEnum.OnlineType val = (Elrotix.Model.Enum.BaiduEnum.OnlineType)star;
 
                 Image Img_Tag = null;
 
                 switch (val)
                 {
-                    case Pro.Model.Enum.BaiduEnum.OnlineType.新增:
+                    case Elrotix.Model.Enum.BaiduEnum.OnlineType.新增:
                         Img_Tag = new Image() { Source = new BitmapImage(new Uri(imagePath + "icon_record_add.png", UriKind.Relative)) };
                         break;
-                    case Pro.Model.Enum.BaiduEnum.OnlineType.删除:
+                    case Elrotix.Model.Enum.BaiduEnum.OnlineType.删除:
                         Img_Tag = new Image() { Source = new BitmapImage(new Uri(imagePath + "icon_record_delete.png", UriKind.Relative)) };
                         break;
-                    case Pro.Model.Enum.BaiduEnum.OnlineType.修改:
+                    case Elrotix.Model.Enum.BaiduEnum.OnlineType.修改:
                         Img_Tag = new Image() { Source = new BitmapImage(new Uri(imagePath + "icon_record_edit.png", UriKind.Relative)) };
                         break;
                     default:
@@ -253,7 +252,7 @@ namespace Pro.SoftWare.Control
                     Img_Tag = new Image() { Source = new BitmapImage(new Uri(imagePath + "grid_error.png", UriKind.Relative)) };
                     // The tooltip text comes from the error resource lookup keyed by the code as a
                     // string, for example "404" for 404.
-                    Img_Tag.ToolTip = Pro.Error.ResManager.GetErrorMessage(star.ToString());
+                    Img_Tag.ToolTip = Elrotix.Error.ResManager.GetErrorMessage(star.ToString());
                 }
 
                 if (Img_Tag != null)

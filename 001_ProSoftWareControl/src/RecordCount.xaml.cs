@@ -1,10 +1,8 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using Telerik.Windows.Controls.GridView;
-using Pro.Bll.Common;
 
-namespace Pro.SoftWare.Control
+namespace Miredor.SoftWare.WPF.Control
 {
     public partial class RecordCount : UserControl
     {
@@ -33,7 +31,7 @@ namespace Pro.SoftWare.Control
             get { return RecordLabel.Content.ToString(); }
         }
 
-        public String TotalCountTextStr
+        public String RecordCountTextStr
         {
             // The total count is shown in the RecordCountText label.
             set { RecordCountText.Content = value; }

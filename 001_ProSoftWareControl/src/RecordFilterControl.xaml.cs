@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 
-namespace Pro.SoftWare.Control
+namespace Miredor.SoftWare.WPF.Control
 {
     /// <summary>
     /// 检索条件控件

@@ -1,6 +1,6 @@
 using System.Windows;
 
-namespace Pro.SoftWare.Control
+namespace Miredor.SoftWare.WPF.Control
 {
     /// <summary>
     /// Handlers receive a RoutedKeyEventArgs with the sender.

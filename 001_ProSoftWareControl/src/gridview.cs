@@ -3,9 +3,8 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.GridView;
 
-namespace Pro.SoftWare.Control
+namespace Miredor.SoftWare.WPF.Control
 {
     /// <summary>
     /// Event data for ProGridView's shortcut event; Gesture tells the host which key combination

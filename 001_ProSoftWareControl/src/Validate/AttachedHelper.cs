@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System;
-using Pro.SoftWare.Control;
 namespace Pro.SoftWare.Control.Validate
 {
     /// <summary>

@@ -5,8 +5,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Interop;
 using System.Runtime.InteropServices;
 using System.Windows.Input;
-using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.GridView;
 
 namespace Miredor.SoftWare.WPF.Control
 {
