@@ -1,0 +1,83 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using Elrotix.Bll.ImportExport.Baidu;
+using Elrotix.Bll.ImportExport.QH360;
+using Elrotix.Bll.ImportExport.Sogou;
+using Elrotix.Model;
+using Elrotix.Model.ImportExport;
+
+namespace Elrotix.Bll.ImportExport
+{
+    /// <summary>
+    /// 导入导出的列。ColumnItem.ColumnName 为“实体枚举.列”，如 EKeyWord.Price：各平台的 CSV 标题都对应到账户结构的同一列。
+    /// </summary>
+    public static class ColumnItemsForTable
+    {
+        /// <summary>
+        /// 表的扩展属性：没有对应列的 CSV 标题
+        /// </summary>
+        public const string UnknownHeaders = "UnknownHeaders";
+
+        /// <summary>
+        /// 按 CSV 标题建表：每个有对应 ColumnItem 的标题一列，列名为 ColumnName，Caption 为标题；
+        /// 没有对应的标题（空标题除外）记在扩展属性 UnknownHeaders（List&lt;string&gt;）
+        /// </summary>
+        public static DataTable CreateTableByCSVColumnName(List<string> csvHeaders, List<ColumnItem> columns)
+        {
+            DataTable table = new DataTable();
+            List<string> unknown = new List<string>();
+            foreach (string header in csvHeaders.Select(h => (h ?? string.Empty).Trim()))
+            {
+                if (header.Length == 0)
+                {
+                    continue;
+                }
+                ColumnItem item = columns.FirstOrDefault(c => c.Caption == header);
+                if (item == null)
+                {
+                    unknown.Add(header);
+                }
+                else if (!table.Columns.Contains(item.ColumnName))
+                {
+                    table.Columns.Add(item.ColumnName, typeof(string)).Caption = header;
+                }
+            }
+            table.ExtendedProperties[UnknownHeaders] = unknown;
+            return table;
+        }
+
+        /// <summary>
+        /// 平台的导入列
+        /// </summary>
+        public static List<ColumnItem> ImportColumns(DBType netType)
+        {
+            switch (netType)
+            {
+                case DBType.BD:
+                    return BaiduImportColumnsAdapter.ImportAllColumns;
+                case DBType.SG:
+                    return SogouImportColumnsAdapter.ImportAllColumns;
+                default:
+                    return QH360ImportColumnsAdapter.ImportAllColumns;
+            }
+        }
+
+        /// <summary>
+        /// 一列：CSV 标题与账户结构的列
+        /// </summary>
+        internal static ColumnItem Item(string caption, Enum column)
+        {
+            return new ColumnItem { Caption = caption, ColumnName = Name(column) };
+        }
+
+        /// <summary>
+        /// 列名：“实体枚举.列”
+        /// </summary>
+        internal static string Name(Enum column)
+        {
+            return column.GetType().Name + "." + column;
+        }
+    }
+}
