@@ -2,9 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using System.Net.Http;
 using System.Text;
-using System.Text.Json;
+using Elrotix.API.QH360.SDK.Common;
 using Elrotix.API.QH360.SDK.Model;
 using Elrotix.Bll;
 using Elrotix.Log;
@@ -20,15 +19,6 @@ namespace Miredor.SemPro
     /// </summary>
     public class MyProServer
     {
-        #region 字段
-        private static readonly HttpClient Client = new HttpClient { Timeout = TimeSpan.FromSeconds(60) };
-
-        private static readonly JsonSerializerOptions Options = new JsonSerializerOptions
-        {
-            PropertyNameCaseInsensitive = true
-        };
-        #endregion
-
         #region 用户授权
         /// <summary>
         /// 检查当前账户是否已授权：服务端确认时为正式版（Pro），
@@ -154,31 +144,7 @@ namespace Miredor.SemPro
         /// </summary>
         internal static Result Post<T>(string method, object body, out T model)
         {
-            model = default(T);
-            string url = SEMConfig.ServiceBaseUrl.TrimEnd('/') + "/" + method;
-            using (HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, url))
-            {
-                request.Content = new StringContent(JsonSerializer.Serialize(body, Options), Encoding.UTF8, "application/json");
-                using (HttpResponseMessage response = Client.Send(request))
-                {
-                    response.EnsureSuccessStatusCode();
-                    Result result = new Result();
-                    using (Stream stream = response.Content.ReadAsStream())
-                    using (JsonDocument document = JsonDocument.Parse(stream))
-                    {
-                        JsonElement item;
-                        if (document.RootElement.TryGetProperty("failures", out item) && item.ValueKind == JsonValueKind.Array && item.GetArrayLength() > 0)
-                        {
-                            result.Failures = item.Deserialize<Failure[]>(Options);
-                        }
-                        else if (document.RootElement.TryGetProperty("data", out item) && item.ValueKind != JsonValueKind.Null)
-                        {
-                            model = item.Deserialize<T>(Options);
-                        }
-                    }
-                    return result;
-                }
-            }
+            return QhApiGlobal.Post(SEMConfig.ServiceBaseUrl.TrimEnd('/') + "/" + method, null, body, out model);
         }
         #endregion
     }

@@ -43,8 +43,15 @@ namespace Elrotix.API.QH360.SDK.Common
         /// <returns></returns>
         internal static Result Post<T>(PostHeaders header, string service, string method, object body, out T model)
         {
+            return Post(SEMConfig.ApiBaseUrl.TrimEnd('/') + "/" + service + "/" + method, header, body, out model);
+        }
+
+        /// <summary>
+        /// POST JSON 到 url，读回 { failures, quota, data }；回复带配额时通知剩余配额
+        /// </summary>
+        internal static Result Post<T>(string url, PostHeaders header, object body, out T model)
+        {
             model = default(T);
-            string url = SEMConfig.ApiBaseUrl.TrimEnd('/') + "/" + service + "/" + method;
             using (HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, url))
             {
                 request.Content = new StringContent(JsonSerializer.Serialize(body ?? new object(), Options), Encoding.UTF8, "application/json");
