@@ -37,6 +37,8 @@ namespace ApiServer.QH360
                 Agent agent = s.Agents.FirstOrDefault(x => x.UserName == userName && x.Password == password) ?? throw new QH360Failure(70001, "账号或密码错误");
                 return agent.Accounts.Select(id => Token(s, s.Accounts.First(x => x.Uid == id))).ToList();
             });
+            // 会话令牌换新令牌：访问令牌过期（/stand-in/expire）后仍可用
+            Route(app, state, "account/refreshToken", false, (s, a, body) => Token(s, a ?? throw new QH360Failure(70002, "会话令牌无效")));
             Route(app, state, "account/getInfo", true, (s, a, body) => new { uid = a.Uid, userName = a.UserName, balance = a.Balance, budget = a.Budget });
             #endregion
 
@@ -235,7 +237,8 @@ namespace ApiServer.QH360
                     try
                     {
                         JsonElement body = JsonSerializer.Deserialize<JsonElement>(string.IsNullOrWhiteSpace(text) ? "{}" : text);
-                        Account account = authorize ? state.Authorize(request.Headers["accessToken"]) : null;
+                        // 不需授权的调用带上会话令牌的账户（没有时为 null）
+                        Account account = authorize ? state.Authorize(request.Headers["accessToken"]) : state.SessionAccount(request.Headers["sessionToken"]);
                         reply["data"] = handler(state, account, body);
                     }
                     catch (QH360Failure failure)
@@ -290,7 +293,7 @@ namespace ApiServer.QH360
                 uid = account.Uid.ToString(),
                 userName = account.UserName,
                 accessToken = state.IssueToken(account.Uid),
-                sessionToken = Guid.NewGuid().ToString("N")
+                sessionToken = state.IssueSession(account.Uid)
             };
         }
 

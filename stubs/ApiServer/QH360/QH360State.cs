@@ -115,6 +115,12 @@ namespace ApiServer.QH360
         [JsonIgnore]
         public Dictionary<string, long> Tokens { get; } = new Dictionary<string, long>();
 
+        /// <summary>
+        /// 会话令牌 → 账户ID；令牌过期不影响会话
+        /// </summary>
+        [JsonIgnore]
+        public Dictionary<string, long> Sessions { get; } = new Dictionary<string, long>();
+
         private long lastId;
 
         public static readonly string[] StatusNames = { "Effective", "PausePut", "CampaignPause", "AdGroupPause", "Rejected", "KeywordPaues" };
@@ -145,6 +151,22 @@ namespace ApiServer.QH360
             string token = Guid.NewGuid().ToString("N");
             Tokens[token] = uid;
             return token;
+        }
+
+        public string IssueSession(long uid)
+        {
+            string session = Guid.NewGuid().ToString("N");
+            Sessions[session] = uid;
+            return session;
+        }
+
+        /// <summary>
+        /// 会话令牌对应的账户；没有时为 null
+        /// </summary>
+        public Account SessionAccount(string sessionToken)
+        {
+            long uid;
+            return !string.IsNullOrEmpty(sessionToken) && Sessions.TryGetValue(sessionToken, out uid) ? Accounts.First(a => a.Uid == uid) : null;
         }
 
         /// <summary>

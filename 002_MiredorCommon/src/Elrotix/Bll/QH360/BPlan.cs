@@ -2,6 +2,8 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using Elrotix.Model;
+using Elrotix.Model.ImportExport;
+using Elrotix.Model.LocalData;
 using Elrotix.Model.QH360Data;
 using Miredor.Common;
 
@@ -45,6 +47,26 @@ namespace Elrotix.Bll.QH360
                 new SqlWhere { ColumnName = EPlan.PlanId.ToString(), Search = SearchSign.SearchIn, Value = planUuids }
             };
             return LocalDB.Query(Table(key), wheres, null).Select(LocalDB.ToModel<MPlan>).ToList();
+        }
+
+        /// <summary>
+        /// 账户的计划、推广组树（导出窗口与报表导出共用）：计划按名称排序，推广组按名称排序且不含标记删除的
+        /// </summary>
+        public static AccountModel GetAccountTree(DBKey key, MUser user)
+        {
+            AccountModel account = new AccountModel { DisplayName = user.Name, UUID = user.Useruuid };
+            List<SqlSort> planSorts = new List<SqlSort> { new SqlSort { ColumnName = EPlan.PlanName_EN.ToString(), Order = Order.ASC } };
+            List<SqlSort> groupSorts = new List<SqlSort> { new SqlSort { ColumnName = EGroup.GroupName_CN.ToString(), Order = Order.ASC } };
+            foreach (DataRow row in GetPlansTable(key, user.AccountID, planSorts).Rows)
+            {
+                PlanModel plan = new PlanModel { UUID = row[EPlan.PlanId.ToString()].ToString(), DisplayName = row[EPlan.PlanName_EN.ToString()].ToString(), Parent = account };
+                foreach (DataRow group in BGroup.GetGroupsTable(key, plan.UUID, groupSorts).Select("isdelete=0"))
+                {
+                    plan.Children.Add(new GroupModel { UUID = group[EGroup.GroupId.ToString()].ToString(), DisplayName = group[EGroup.GroupName_CN.ToString()].ToString(), Parent = plan });
+                }
+                account.Children.Add(plan);
+            }
+            return account;
         }
     }
 }

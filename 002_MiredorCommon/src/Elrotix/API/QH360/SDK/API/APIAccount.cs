@@ -38,6 +38,16 @@ namespace Elrotix.API.QH360.SDK.API
         {
             return QhApiGlobal.Post(AuthHeader, "account", "managerLogin", new { username, password }, out tokens);
         }
+
+        /// <summary>
+        /// 用请求头里的会话令牌换新的令牌：访问令牌过期后会话令牌仍可用
+        /// </summary>
+        /// <param name="token">新令牌</param>
+        /// <returns></returns>
+        public Result refreshToken(out LoginToken token)
+        {
+            return QhApiGlobal.Post(AuthHeader, "account", "refreshToken", null, out token);
+        }
         #endregion
 
         #region 账户信息
