@@ -3,9 +3,9 @@ using System.Windows;
 using System.ComponentModel;
 using Miredor.SoftWare.WPF.Control;
 using System.Windows.Interop;
-using Pz.Common;
-using Pz.Model;
-using Pz.Model.Enum.Base;
+using Elrotix.Common;
+using Elrotix.Model;
+using Elrotix.Model.Enum.Base;
 using Miredor.SemPro;
 using Miredor.SoftWare.QH360.Update;
 using Miredor.SoftWare.WPF.Control.UserWindow;
@@ -13,7 +13,7 @@ using Miredor.SoftWare.QH360.MyControl;
 using System.Diagnostics;
 using System.Windows.Forms;
 using Miredor.SoftWare.QH360.MyControl.Option;
-using Pz.Bll.Bidding;
+using Elrotix.Bll.Bidding;
 using System.Windows.Input;
 using System.Threading;
 
@@ -32,7 +32,7 @@ namespace Miredor.SoftWare.QH360
         {
             InitializeComponent();
             string Version = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString();
-            this.Title = OEMConfig.ConfigInfo.SystemTitle + "—— Version " + Version.Substring(0, Version.LastIndexOf('.'));
+            this.Title = Elrotix.Common.OEMConfig.ConfigInfo.SystemTitle + "—— Version " + Version.Substring(0, Version.LastIndexOf('.'));
             QHOAuth2_Login = new QHOAuth2_Login();
             QHOAuth2_Login.CompleteEvent += new AsyncCallback(Entrance_GetResult);
             My_Content.Children.Add(QHOAuth2_Login);
@@ -79,7 +79,7 @@ namespace Miredor.SoftWare.QH360
                 MyNotifyIcon.MouseClick += new System.Windows.Forms.MouseEventHandler(MyNotifyIcon_MouseClick);
                 MyNotifyIcon.Visible = true;
                 System.Windows.Forms.ToolStripMenuItem menuItem = new ToolStripMenuItem("退出");
-                var bitmapresoure = System.Windows.Application.GetResourceStream(new Uri(@"pack://application:,,,/" + OEMConfig.ConfigInfo.SystemResources + @";component/Resources/Img/favicon.ico", UriKind.Absolute));
+                var bitmapresoure = System.Windows.Application.GetResourceStream(new Uri(@"pack://application:,,,/" + Elrotix.Common.OEMConfig.ConfigInfo.SystemResources + @";component/Resources/Img/favicon.ico", UriKind.Absolute));
                 menuItem.Image = System.Drawing.Image.FromStream(bitmapresoure.Stream);
                 menuItem.Click += delegate(object sender, EventArgs e_)
                 {
@@ -195,7 +195,7 @@ namespace Miredor.SoftWare.QH360
             {
                 // With no exit warning, the Minisize setting turns a close into hiding the window
                 // in the tray.
-                if (SettingOption.ConfigInfo.ExitType == Pz.Model.Enum.Base.BaseEnum.ExitType.Minisize)
+                if (SettingOption.ConfigInfo.ExitType == Elrotix.Model.Enum.Base.BaseEnum.ExitType.Minisize)
                 {
                     this.WindowState = WindowState.Minimized;
                     this.ShowInTaskbar = false;
@@ -247,7 +247,7 @@ namespace Miredor.SoftWare.QH360
 
         private void Button_Help_Click(object sender, System.Windows.RoutedEventArgs e)
         {
-            Process.Start(SEMConfig.QH360HelpUrl);
+            Process.Start(new ProcessStartInfo(SEMConfig.QH360HelpUrl) { UseShellExecute = true });
         }
 
         private void Button_Check_Upadte_Click(object sender, System.Windows.RoutedEventArgs e)

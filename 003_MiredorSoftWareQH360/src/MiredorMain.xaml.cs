@@ -6,18 +6,14 @@ using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
 
-using Miredor.Common;
 using Miredor.BLL;
 using Miredor.Model;
 
 using Elrotix.Common;
-using Elrotix.Common.Aop;
-using Elrotix.Common.Handler;
 using Elrotix.Bll;
 using Elrotix.Bll.QH360;
 using Elrotix.Log;
 using Elrotix.Model;
-using Elrotix.Model.Enum.Base;
 using Elrotix.Model.QH360Data;
 using Elrotix.Model.ImportExport;
 using Elrotix.Model.EventArgs;
@@ -27,13 +23,8 @@ using Miredor.SemPro;
 using Miredor.SoftWare.WPF.Control;
 using Miredor.SoftWare.WPF.Control.QH360;
 using Miredor.SoftWare.WPF.Control.QH360.BindingAccountManager;
-using Miredor.SoftWare.WPF.Control.QH360.BindingAdGroupManager;
-using Miredor.SoftWare.WPF.Control.QH360.BindingPlanManager;
-using Miredor.SoftWare.WPF.Control.QH360.BindingAdKeywordManager;
-using Miredor.SoftWare.WPF.Control.QH360.BindingAdCreativityManager;
 using Miredor.SoftWare.WPF.Control.QH360.View.Report;
 using Miredor.SoftWare.QH360.Update;
-using Miredor.SoftWare.QH360.Menu;
 using Miredor.SoftWare.QH360.NavigateControl;
 using Miredor.SoftWare.QH360.MyControl.Account;
 using Miredor.SoftWare.QH360.MyControl.Option;
@@ -44,8 +35,6 @@ using Elrotix.API.QH360.SDK.Common;
 using System.Windows.Media.Animation;
 using System.Diagnostics;
 using System.Windows.Input;
-using MyTheme;
-using Telerik.Windows;
 
 using NacigateState = Elrotix.Model.Enum.Base.BaseEnum.NacigateState;
 using UseType = Elrotix.Model.Enum.Base.BaseEnum.UseType;
@@ -573,12 +562,12 @@ namespace Miredor.SoftWare.QH360
 
         private void Menu_Help_Click(object sender, RoutedEventArgs e)
         {
-            Process.Start(SEMConfig.QH360HelpUrl);
+            Process.Start(new ProcessStartInfo(SEMConfig.QH360HelpUrl) { UseShellExecute = true });
         }
 
         private void HyperlinkMiredor360Click(object sender, RoutedEventArgs e)
         {
-            Process.Start(SEMConfig.Miredor360WebUrl);
+            Process.Start(new ProcessStartInfo(SEMConfig.Miredor360WebUrl) { UseShellExecute = true });
         }
 
         private void DisableEverything()
@@ -597,7 +586,7 @@ namespace Miredor.SoftWare.QH360
 
         private void Menu_LineSystem_Click(object sender, RoutedEventArgs e)
         {
-            Process.Start("http://www.online-service.example");
+            Process.Start(new ProcessStartInfo("http://www.online-service.example") { UseShellExecute = true });
         }
 
         private void Menu_Update_Click_1(object sender, RoutedEventArgs e)

@@ -1,10 +1,9 @@
 using System;
 using System.Threading;
-using Miredor.SoftWare.QH360.MyControl.Bidding;
-using Pro.Model;
-using Pro.ProBiddingAd;
-using Pro.Model.Bidding;
-using Pro.Bll.Bidding;
+using Elrotix.Model;
+using Elrotix.BiddingAd;
+using Elrotix.Model.Bidding;
+using Elrotix.Bll.Bidding;
 using Elrotix.Model.QH360Data;
 using Elrotix.Log;
 

@@ -3,13 +3,13 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Elrotix.Common;
-using Elrotix.Bll.Bidding;
 
 namespace Miredor.SoftWare.QH360.BiddingManager
 {
     public class BiddingAdRegions
     {
         #region 属性
+        public const string CodeAll = "-1";
 
         private static BiddingRegions m_AllRegions;
         /// <summary>

@@ -1,14 +1,12 @@
 using System;
 using System.Collections.Generic;
-using Pro.ProBiddingAd;
-using Pro.Common;
-using Pro.Model.Bidding;
-using Pz.Common;
-using Pz.API.QH360.SDK.Business;
-using Pz.API.QH360.SDK.API;
-using Pz.API.QH360.SDK.Model;
-using Pz.API.QH360.SDK.Enum;
-using Pz.Log;
+using Elrotix.BiddingAd;
+using Elrotix.Model.Bidding;
+using Elrotix.Common;
+using Elrotix.API.QH360.SDK.API;
+using Elrotix.API.QH360.SDK.Model;
+using Elrotix.API.QH360.SDK.Enum;
+using Elrotix.Log;
 using System.Runtime.CompilerServices;
 
 namespace Miredor.SoftWare.QH360.BiddingManager

@@ -39,7 +39,7 @@ namespace Miredor.SoftWare.QH360.BiddingManager
                 MyAccountAuth[AccountID] = myheader.ToPostHeaders();
                 if (string.IsNullOrEmpty(MyAccountAuth[AccountID].accessToken))
                 {
-                    MyAccountAuth[AccountID].accessToken = Pro.Common.MyTools.NewGuid();
+                    MyAccountAuth[AccountID].accessToken = Elrotix.Common.MyTools.NewGuid();
                 }
                 return MyAccountAuth[AccountID];
             }

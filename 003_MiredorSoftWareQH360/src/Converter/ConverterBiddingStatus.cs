@@ -1,5 +1,4 @@
 using Elrotix.Model.Bidding;
-using Elrotix.Common;
 using Elrotix.Common.Extensions;
 using Elrotix.Log;
 using System;

@@ -1,8 +1,7 @@
 namespace Miredor.SoftWare.QH360.Converter
 {
-    using Pro.Model.Bidding;
+    using Elrotix.Model.Bidding;
     using Elrotix.Log;
-    using Miredor.SoftWare.WPF.Control.UserWindow;
     using System;
     using System.Globalization;
     using System.Runtime;
@@ -34,7 +33,7 @@ namespace Miredor.SoftWare.QH360.Converter
                 }
                 // Parsing ignores case, so lowercase names from storage still resolve.
                 EBiddingRulesType enumType = (EBiddingRulesType) Enum.Parse(typeof(EBiddingRulesType), value.ToString(), true);
-                return (object) Pro.Common.Extensions.EnumExtensions.GetAttachBinderData((Enum) enumType);
+                return (object) Elrotix.Common.Extensions.EnumExtensions.GetAttachBinderData((Enum) enumType);
             }
             catch (Exception ext)
             {

@@ -1,5 +1,4 @@
-using Pro.Model.Bidding;
-using Elrotix.Common;
+using Elrotix.Model.Bidding;
 using System;
 using System.Windows.Data;
 

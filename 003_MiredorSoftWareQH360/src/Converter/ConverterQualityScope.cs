@@ -30,7 +30,7 @@ namespace Miredor.SoftWare.QH360.Converter
 
             // The pack URI prefix depends on OEMConfig.ConfigInfo.SystemResources, so the
             // GridViewImage folder must exist under that configured resource root.
-            string ImagePath = "pack://application:,,,/" + OEMConfig.ConfigInfo.SystemResources + "/GridViewImage/";
+            string ImagePath = "pack://application:,,,/" + Elrotix.Common.OEMConfig.ConfigInfo.SystemResources + "/GridViewImage/";
             BitmapImage img = null;
             // Scores 1 to 9 use two-digit names, such as "qhs-01-1.png" for score 1 with parameter
             // 1; score 10 becomes "qhs-010-*" rather than "qhs-10-*".

@@ -1,6 +1,6 @@
 namespace Miredor.SoftWare.QH360.Converter
 {
-    using Pro.Model.Bidding;
+    using Elrotix.Model.Bidding;
     using System;
     using System.Globalization;
     using System.Runtime;

@@ -1,5 +1,3 @@
-using Miredor.SoftWare.QH360;
-using Miredor.SoftWare.WPF.Control.QH360;
 using System.Windows;
 using System.Windows.Controls;
 namespace Miredor.SoftWare.QH360.Menu

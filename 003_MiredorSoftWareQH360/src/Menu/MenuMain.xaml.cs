@@ -2,10 +2,6 @@
 
 namespace Miredor.SoftWare.QH360.Menu {
     using Elrotix.Common;
-    using Miredor.BLL;
-    using Miredor.SoftWare.QH360.MyControl.Account;
-    using Miredor.SoftWare.QH360.MyControl.Bidding;
-    using Miredor.SoftWare.WPF.Control.QH360.UserControl.ImportExport;
     using System;
     using System.Runtime.CompilerServices;
     using System.Windows;

@@ -1,5 +1,3 @@
-using Miredor.SoftWare.QH360.Update;
-
 namespace Miredor.SoftWare.QH360.Update
 {
     /// <summary>

@@ -1,15 +1,5 @@
-using Elrotix.API.QH360.SDK.API.APITool;
-using Elrotix.Common.OEMConfig;
-using Elrotix.Model;
-using Miredor.BLL;
-using Miredor.BLL.Provider.Setting;
-using Miredor.Common;
-using Miredor.Model;
-using Miredor.Model.Common.Const;
-using Miredor.SoftWare.API;
-using Miredor.SoftWare.QH360.Models.Layer;
+using static Elrotix.API.QH360.SDK.API.APITool;
 using Miredor.SoftWare.QH360.Models.Model;
-using Miredor.SoftWare.QH360.Start;
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -179,7 +169,7 @@ namespace Miredor.SoftWare.QH360.Update
             if (toolCheckUpdate == null)
                 return;
             // Opens the link with the shell's default handler.
-            System.Diagnostics.Process.Start(toolCheckUpdate.DownLoadUrl);
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(toolCheckUpdate.DownLoadUrl) { UseShellExecute = true });
         }
     }
 }

@@ -5,7 +5,6 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Media;
 using Elrotix.Common;
-using Miredor.SoftWare.WPF.Control.Progress;
 using Miredor.SoftWare.WPF.Control.UserWindow;
 
 namespace Miredor.SoftWare.QH360.Update

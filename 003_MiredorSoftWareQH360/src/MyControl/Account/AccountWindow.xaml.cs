@@ -5,17 +5,13 @@ using System.Linq;
 using Miredor.SoftWare.WPF.Control;
 using System.Windows;
 using System.Windows.Input;
-using Miredor.SoftWare.QH360.BiddingManager;
 using Miredor.SoftWare.WPF.Control.ListTreeView;
-using Miredor.Model;
 using Miredor.BLL;
-using Telerik.Windows.Controls;
 using Miredor.BLL.ConfigDB;
-using Miredor.Model.ConfigDB;
 using System.Data;
 using System.Windows.Controls;
 using Miredor.SoftWare.WPF.Control.QH360;
-using Pz.Bll;
+using Elrotix.Bll;
 
 namespace Miredor.SoftWare.QH360.MyControl.Account
 {
@@ -99,7 +95,7 @@ namespace Miredor.SoftWare.QH360.MyControl.Account
                 var tem = win.ShowDialog();
                 if (tem.Value)
                 {
-                    AppData.SetCurrentUser(new Pz.Model.LocalData.MUser() { Name = user.UserName, AccountID = user.AccountID });
+                    AppData.SetCurrentUser(new Elrotix.Model.LocalData.MUser() { Name = user.UserName, AccountID = user.AccountID });
                     BiddingManager.BiddingToken.ReSetAccount(user.AccountID);//web 修改账户
                     this.DialogResult = true;
                     Close();
@@ -115,23 +111,23 @@ namespace Miredor.SoftWare.QH360.MyControl.Account
                     Close();
                     return;
                 }
-                var appKey = Pz.Bll.AppData.TokenConfig.AppKey;
-                var appId = Pz.Bll.AppData.TokenConfig.AppId;
+                var appKey = Elrotix.Bll.AppData.TokenConfig.AppKey;
+                var appId = Elrotix.Bll.AppData.TokenConfig.AppId;
 
-                var apiAccount = new Pz.API.QH360.SDK.API.APIAccount();
-                apiAccount.AuthHeader = new Pz.API.QH360.SDK.Model.PostHeaders()
+                var apiAccount = new Elrotix.API.QH360.SDK.API.APIAccount();
+                apiAccount.AuthHeader = new Elrotix.API.QH360.SDK.Model.PostHeaders()
                 {
                     apiKey = appKey,
                     appId = appId,
                     accessToken = user.AccessToken,
                     sessionToken = user.SessionToken,
                 };
-                Pz.API.QH360.SDK.Model.MAccountInfo accountInfoV = null;
+                Elrotix.API.QH360.SDK.Model.MAccountInfo accountInfoV = null;
                 // The account info returned here is not read; opening continues whatever getInfo
                 // yields.
-                apiAccount.getInfo(ref accountInfoV);
+                apiAccount.getInfo(out accountInfoV);
 
-                AppData.SetCurrentUser(new Pz.Model.LocalData.MUser() { Name = user.UserName, AccountID = user.AccountID });
+                AppData.SetCurrentUser(new Elrotix.Model.LocalData.MUser() { Name = user.UserName, AccountID = user.AccountID });
                 BiddingManager.BiddingToken.ReSetAccount(user.AccountID);//web 修改账户
                 this.DialogResult = true;
                 Close();

@@ -13,12 +13,9 @@ namespace Miredor.SoftWare.QH360.MyControl.Account {
     using Elrotix.Model.ImportExport;
     using Elrotix.Model.QH360Data;
     using Miredor.BLL;
-    using Miredor.Common;
     using Miredor.Model;
     using Miredor.Model.Sogou;
     using Miredor.Model.Baidu;
-    using Miredor.SemPro;
-    using Miredor.SoftWare.QH360.ImportExport;
     using Miredor.SoftWare.WPF.Control;
     using Miredor.SoftWare.WPF.Control.QH360;
     using Miredor.SoftWare.WPF.Control.QH360.UserWindow;
@@ -140,7 +137,7 @@ namespace Miredor.SoftWare.QH360.MyControl.Account {
             // percentage. With 50 rows the last report reads 49 of 50.
             String text = String.Format("导出操作正在执行中(完成{0}条/共{1}条)...", e.ProgressPercentage, this.rowCount);
             this.load.SetText(text);
-            this.load.SetProgressValue(Miredor.Common.MyTools.MyToInt32(e.ProgressPercentage));
+            this.load.SetProgressValue(Elrotix.Common.MyTools.MyToInt32(e.ProgressPercentage));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -9,27 +9,23 @@ namespace Miredor.SoftWare.QH360.MyControl.Account
     using System.Windows.Controls;
     using System.Windows.Documents;
     using System.Windows.Media.Effects;
-    using Pz.API.QH360;
     using System.Windows.Controls;
     using System.Windows;
-    using Miredor.SoftWare.WPF.Control.UserWindow;
-    using Miredor.SoftWare.WPF.Control.UserControl.Style;
     using Miredor.SoftWare.WPF.Control;
     using System.Windows.Media.Animation;
     using Microsoft.Win32;
     using System.IO;
-    using Pz.Model.ImportExport;
+    using Elrotix.Model.ImportExport;
     using Miredor.SoftWare.QH360.Common;
-    using Pz.Model.Enum.Base;
-    using Pz.Bll.ImportExport;
-    using Pz.Bll.ImportExport.QH360;
-    using Pz.Bll.ImportExport.Baidu;
-    using Miredor.SoftWare.WPF.Control.QH360.ExportImport;
+    using Elrotix.Model.Enum.Base;
+    using Elrotix.Bll.ImportExport;
+    using Elrotix.Bll.ImportExport.QH360;
+    using Elrotix.Bll.ImportExport.Baidu;
     using Miredor.SoftWare.QH360.ImportExport;
-    using Pz.Log;
+    using Elrotix.Log;
     using LumenWorks.Framework.IO.Csv;
-    using Pz.Bll.ImportExport.Sogou;
-    using Pz.Model;
+    using Elrotix.Bll.ImportExport.Sogou;
+    using Elrotix.Model;
 
     #endregion
 

@@ -18,7 +18,6 @@ using Miredor.Model.ConfigDB;
 using Miredor.SemPro.Token;
 using Miredor.SoftWare.WPF.Control;
 using Miredor.SoftWare.WPF.Control.UserWindow;
-using QH360Editor.Functional;
 using Encryptor = Elrotix.Common.Encryptor;
 
 #endregion
@@ -404,7 +403,7 @@ namespace Miredor.SoftWare.QH360.MyControl.Account
 					BAgent bllAgent = new BAgent();
 					// Single quotes are doubled so the name stays one quoted literal inside the
 					// row filter.
-					var s = string.Format("AgentName={0}", this._username.Replace("'", "''"));
+					var s = string.Format("AgentName='{0}'", this._username.Replace("'", "''"));
 					var dataRows = bllAgent.GetDataRowFromFilter(s).ToList();
 					if (dataRows != null && dataRows.Count > 0)
 					{
@@ -415,7 +414,7 @@ namespace Miredor.SoftWare.QH360.MyControl.Account
 				else
 				{
 					BUser bllUser = new BUser();
-					string filter = string.Format("UserName={0}", this._username.Replace("'", "''"));
+					string filter = string.Format("Name='{0}'", this._username.Replace("'", "''"));
 					var dataRow = bllUser.GetDataRowFromFilter(filter, "");
 					if (dataRow != null && dataRow.Length > 0)
 					{
@@ -491,7 +490,7 @@ namespace Miredor.SoftWare.QH360.MyControl.Account
 				string agentName = "";
 				string agentUuid = userValue.AgentUuid;
 				BAgent bllAgent = new BAgent();
-				var s = string.Format("AgentUuid={0}", agentUuid);
+				var s = string.Format("Agent_uuid='{0}'", agentUuid);
 				var dataRows = bllAgent.GetDataRowFromFilter(s).ToList();
 				if (dataRows != null && dataRows.Count > 0)
 				{

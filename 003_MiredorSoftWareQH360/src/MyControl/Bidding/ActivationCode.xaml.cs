@@ -4,10 +4,7 @@ namespace Miredor.SoftWare.QH360.MyControl.Bidding
     using Elrotix.API.QH360.Common;
     using Elrotix.API.QH360.SDK.API;
     using Elrotix.Bll;
-    using Elrotix.Common;
     using Elrotix.Log;
-    using Elrotix.Model.QH360Data;
-    using Miredor.SoftWare.QH360.MyControl;
     using Miredor.SoftWare.WPF.Control;
     using Miredor.SoftWare.WPF.Control.UserWindow;
     using System;

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using Elrotix.Model.Bidding;
-using Telerik.Windows.Data;
-using Telerik.Windows.Controls;
 
 
 namespace Miredor.SoftWare.QH360.MyControl.Bidding

@@ -8,9 +8,9 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Pro.Bll.Bidding;
-using Pro.Model;
-using Pro.Model.Bidding;
+using Elrotix.Bll.Bidding;
+using Elrotix.Model;
+using Elrotix.Model.Bidding;
 using Miredor.SemPro.POST.Optimization.Change;
 using Miredor.SemPro.POST.Optimization.Create;
 using Miredor.SoftWare.QH360.MyControl.Bidding.TreeView.ViewModels;
@@ -384,11 +384,11 @@ namespace Miredor.SoftWare.QH360.MyControl.Bidding
                 sort.ColumnName == EKeyWord.ClickData.ToString() ||
                 sort.ColumnName == EKeyWord.CostData.ToString())
             {
-                sort.Collate = Collate.Ascending;
+                sort.Order = Order.ASC;
             }
             else
             {
-                sort.Collate = Collate.Descending;
+                sort.Order = Order.DESC;
             }
 
             Monitor_SelectFilter();
@@ -672,13 +672,13 @@ namespace Miredor.SoftWare.QH360.MyControl.Bidding
             }
 
 
-            // The group uuid is matched against the KeywordId column, and the plan uuid against
+            // The group uuid is matched against the GroupId column, and the plan uuid against
             // CampaignId. Tree selections therefore filter on those columns.
             if (!string.IsNullOrEmpty(_groupUuid))
             {
                 var whereGroupUuid = new SqlWhere
                 {
-                    ColumnName =EBidding.KeywordId.ToString(),
+                    ColumnName =EBidding.GroupId.ToString(),
                     Search = SearchSign.EqualTo,
                     Value = _groupUuid,
                     Connection = ConnectionSign.And

@@ -1,12 +1,5 @@
-using Pz.API.QH360;
-using Pz.BiddingAd.BiddingLogClearner;
-using Pz.Log;
-using Pz.Thrift.QH360;
-using Miredor.BLL;
-using Miredor.SoftWare.WPF.Control;
 using System.Windows;
 using System.Windows.Controls;
-using Pz.Model.QH360Data;
 using System.Windows.Threading;
 
 namespace Miredor.SoftWare.QH360.MyControl.Bidding
@@ -30,7 +23,7 @@ namespace Miredor.SoftWare.QH360.MyControl.Bidding
         public void SucceedNumber(int count, int succeed)
         {
             #region 修改状态
-            this.Dispatcher.BeginInvoke(new Pz.Common.MyDelegate(()=> {
+            this.Dispatcher.BeginInvoke(new Elrotix.Common.MyDelegate(()=> {
                 this.Label_meeeage.Content = string.Format(_template,count,succeed,count-succeed);
             }));
             #endregion

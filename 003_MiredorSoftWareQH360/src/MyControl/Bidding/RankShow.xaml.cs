@@ -1,6 +1,5 @@
-using Pz.Common;
-using Pz.Bll.Bidding;
-using Pz.Log;
+using Elrotix.Common;
+using Elrotix.Log;
 using Miredor.BLL;
 using Miredor.SoftWare.WPF.Control;
 using System;
@@ -9,17 +8,12 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using ThriftBiddingAdProgram;
-using Pz.API.QH360;
-using Pz.Bll.QH360;
-using Pz.Model;
-using Pz.Model.SearchModel;
-using Pz.Model.QH360Data;
+using Elrotix.Bll.QH360;
+using Elrotix.Model;
+using Elrotix.Model.QH360Data;
 using System.Windows.Threading;
-using Pz.BiddingAd;
+using BaseSetManager = Elrotix.BiddingAd.BaseSetManager;
 using Miredor.SoftWare.WPF.Control.UserWindow;
-using Miredor.SoftWare.QH360;
-using Miredor.SoftWare.QH360.ViewModel.Bidding;
 using Miredor.SoftWare.QH360.BiddingManager;
 
 namespace Miredor.SoftWare.QH360.MyControl.Bidding
@@ -98,7 +92,7 @@ namespace Miredor.SoftWare.QH360.MyControl.Bidding
             try
             {
                 Dictionary<string, int> Ts_TargetWordRegionCnt = new Dictionary<string, int>();
-                Pz.Model.DBKey _DBkey = new DBKey()
+                Elrotix.Model.DBKey _DBkey = new DBKey()
                 {
                     Type = DBType.UserDB,
                     Key = AppGlobal.CurrentUser.AccountID.ToString()
@@ -232,7 +226,7 @@ namespace Miredor.SoftWare.QH360.MyControl.Bidding
                 foreach (var Ts_WordUuid in _TargetWords)
                 {
                     MKeyWord _Keyword = BKeyWord.GetListByUuid(_dbkey, Ts_WordUuid);
-                    BaseSetManager.BiddingSetManager.SetKeywordTask(new Pz.BiddingAd.BaseSetManager.SetKeywordModule()
+                    BaseSetManager.BiddingSetManager.SetKeywordTask(new Elrotix.BiddingAd.BaseSetManager.SetKeywordModule()
                     {
                         DBkey = _dbkey,
                         GroupId = _Keyword.GroupID,

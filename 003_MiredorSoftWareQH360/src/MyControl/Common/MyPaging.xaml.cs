@@ -2,8 +2,8 @@ using System;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
-using Pz.Common.Extensions;
-using Pz.Common;
+using Elrotix.Common.Extensions;
+using Elrotix.Common;
 
 namespace Miredor.SoftWare.QH360.MyControl.Common
 {

@@ -1,14 +1,9 @@
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using Miredor.SoftWare.QH360.ViewModel;
-using Pz.Model.Enum;
-using Pz.Common;
+using Base = Elrotix.Model.Enum.Base;
+using Elrotix.Common;
 using Miredor.SoftWare.WPF.Control.UserWindow;
-using Telerik.Windows.Controls;
-using Miredor.BLL;
-using Miredor.Model;
-using Miredor.SoftWare.QH360.BLL;
 
 namespace Miredor.SoftWare.QH360.MyControl.ExceptionReport
 {

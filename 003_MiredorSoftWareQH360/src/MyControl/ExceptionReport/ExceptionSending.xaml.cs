@@ -1,7 +1,6 @@
 namespace Miredor.SoftWare.QH360.MyControl.ExceptionReport
 {
     using Microsoft.CSharp;
-    using Miredor.SoftWare.WPF.Control.Progress;
     using System.CodeDom.Compiler;
     using System.Runtime;
     using System.Runtime.CompilerServices;

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Pz.Model.Enum.Base;
+using Elrotix.Model.Enum.Base;
 
 namespace Miredor.SoftWare.QH360.MyControl.Option
 {

@@ -85,7 +85,7 @@ namespace Miredor.SoftWare.WPF.MyControl.Optimization
                 return;
             // Only modes 0 and -2 show an adjustment interval; the interval label stays blank for
             // the other modes. A mode not listed here leaves the mode label blank.
-            switch (model.Ways)
+            switch ((int)model.Ways)
             {
                 case 0:
                     Label_BiddingModel.Content = "常规CPC";
