@@ -59,7 +59,7 @@ namespace Miredor.Common.Tests
         {
             Assert.Null(BPromotion.Download(key, 1001, server.HeaderA).Failures);
             Assert.Equal(new[] { "企业团购", "节日礼品", "鲜花速递" }, BPlan.GetListAll(key, EPlan.PlanName_EN).Select(p => p.PlanName_EN));
-            Assert.Equal(new[] { "北京", "上海" }, Elrotix.Common.MyJson.Deserialize<List<string>>(BPlan.GetListRegionByIndex(key, new[] { "11" }).Single().RegionsBackup));
+            Assert.Equal(new[] { "110000", "310000" }, Elrotix.Common.MyJson.Deserialize<List<string>>(BPlan.GetListRegionByIndex(key, new[] { "11" }).Single().RegionsBackup));
             Assert.Equal(3, BPlan.GetAccountTree(key, new Elrotix.Model.LocalData.MUser { AccountID = 1001 }).Children.Single(p => p.UUID == "11").Children.Count);
             BPromotion.Delete(key, typeof(EKeyWord), new[] { "10001" });
             LocalDB.Reset();

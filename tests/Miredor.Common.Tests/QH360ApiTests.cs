@@ -227,7 +227,7 @@ namespace Miredor.Common.Tests
             APICampaign campaigns = new APICampaign { AuthHeader = server.HeaderA };
             APIGroup groups = new APIGroup { AuthHeader = server.HeaderA };
             long campaignId, groupId, keywordId, creativeId;
-            campaigns.add(new QH360MCampaign { name = "上传计划", budget = 50, region = new List<string> { "北京" } }, out campaignId);
+            campaigns.add(new QH360MCampaign { name = "上传计划", budget = 50, region = new List<string> { "110000" } }, out campaignId);
             groups.add(new QH360MGroup { campaignId = campaignId, name = "上传组", price = 1.0 }, out groupId);
             new APIKeyword { AuthHeader = server.HeaderA }.add(new QH360MKeyword { groupId = groupId, word = "上传关键词", price = 1.1, matchType = "exact" }, out keywordId);
             new APICreative { AuthHeader = server.HeaderA }.add(new QH360MCreative { groupId = groupId, title = "标题", description = "描述", url = "http://u.example/" }, out creativeId);
@@ -238,7 +238,7 @@ namespace Miredor.Common.Tests
             campaigns.getList(out campaignList);
             new APIKeyword { AuthHeader = server.HeaderA }.getListByGroupId(groupId, out keywordList);
             new APICreative { AuthHeader = server.HeaderA }.getListByGroupId(groupId, out creativeList);
-            Assert.Contains(campaignList, c => c.id == campaignId && c.status == "Effective" && c.region[0] == "北京");
+            Assert.Contains(campaignList, c => c.id == campaignId && c.status == "Effective" && c.region[0] == "110000");
             Assert.Equal(keywordId, keywordList.Single().id);
             Assert.Equal(creativeId, creativeList.Single().id);
 

@@ -23,7 +23,7 @@ namespace Elrotix.API.QH360.SDK.Model
         public double budget { get; set; }
 
         /// <summary>
-        /// 投放地域（地域名称）
+        /// 投放地域（地域代码）
         /// </summary>
         public List<string> region { get; set; }
 
