@@ -11,8 +11,8 @@ namespace Elrotix.Model.Enum
         public enum OnlineType
         {
             新增 = 1,
-            删除 = 2,
-            修改 = 3
+            修改 = 2,
+            删除 = 3
         }
     }
 }

@@ -30,8 +30,11 @@ namespace Elrotix.Model.Enum
             /// </summary>
             Note = 0,
             新增 = 1,
-            删除 = 2,
-            修改 = 3
+            修改 = 2,
+            /// <summary>
+            /// 作废（删除线显示）
+            /// </summary>
+            删除 = 3
         }
     }
 }

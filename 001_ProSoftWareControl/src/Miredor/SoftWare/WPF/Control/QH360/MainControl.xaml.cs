@@ -41,7 +41,7 @@ namespace Miredor.SoftWare.WPF.Control.QH360
 
     /// <summary>
     /// 表格的一行：按列名取值（绑定路径 [列名]）。GridImage 按属性名读取 Tag（行的修改标记 OnlineType：
-    /// 1 新增、2 删除、3 修改，删除的行可据此显示删除线）和 quality（质量度的星级）。
+    /// 1 新增、2 修改、3 删除，删除的行可据此显示删除线）和 quality（质量度的星级）。
     /// </summary>
     public class GridRow
     {
