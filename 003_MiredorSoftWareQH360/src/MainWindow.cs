@@ -52,6 +52,7 @@ namespace Miredor.SoftWare.QH360
             MiredorIndex = new MiredorMain();
             MiredorIndex.Owner = this;
             MiredorIndex.Initialize();
+            ThreadPool.QueueUserWorkItem(new WaitCallback(Server_UserLoginCheck));
             this.My_Content.Children.Add(MiredorIndex);
             this.WindowState = System.Windows.WindowState.Maximized;
             MiredorIndex.ShowManagerData();
@@ -238,6 +239,13 @@ namespace Miredor.SoftWare.QH360
         private void RibbonWindow_Loaded(object sender, System.Windows.RoutedEventArgs e)
         {
             MaxVisibility(Visibility.Collapsed);
+            // 字体提醒（选项→字体设置中可关闭）
+            if (SettingOption.ConfigInfo.FontWarning)
+            {
+                FontMessage MessageWindow = new FontMessage();
+                MessageWindow.Owner = this;
+                MessageWindow.ShowDialog();
+            }
         }
 
         private void Button_FeedBack_Click(object sender, System.Windows.RoutedEventArgs e)

@@ -86,6 +86,8 @@ namespace Miredor.SoftWare.QH360
                 return;
 
             oldControl = control;
+            // 分页只用于推广管理列表
+            Paging_Control.Visibility = control == MainControl ? Visibility.Visible : Visibility.Collapsed;
             // Views are kept alive in the fields and re-added on demand, so switching back keeps
             // their loaded state instead of creating a new control.
             if (!MainPanel.Children.Contains(control))
@@ -188,6 +190,11 @@ namespace Miredor.SoftWare.QH360
                 Menu_Control.Menu_Account.Download_Menu.Click += Downloan_Click;
                 
                 Menu_Control.Menu_Account.Upload_Command.Click += Upload_Click;
+                Menu_Control.Menu_Account.Copy_Command.Click += Copy_Click;
+                Menu_Control.Menu_Account.Cut_Command.Click += Cut_Click;
+                Menu_Control.Menu_Account.Paste_Command.Click += Paste_Click;
+                Menu_Control.Menu_Account.Restore_Command.Click += Restore_Click;
+                Menu_Control.Menu_Account.Delete_Command.Click += Delete_Click;
                 Menu_Control.Menu_Account.Bidding_Monitor_Command.Click += Monitor_Click;
                 Menu_Control.Menu_Account.Bidding_Report_Command.Click += Report_Basic_Click;
                 Menu_Control.Menu_Account.Bidding_Option_Command.Click += Option_Click;
@@ -197,6 +204,12 @@ namespace Miredor.SoftWare.QH360
                 Menu_Control.Menu_Account.Bidding_Command.Checked += Bidding_Command_Click;
                 
                 MainControl.VMainControl.OnMainControlSelectedChanged += MainControl_Change;
+
+                //推广管理列表分页
+                MainControl.VMainControl.PageSize = Paging_Control.CurrentPageSize;
+                MainControl.VMainControl.DataLoaded += VMainControl_DataLoaded;
+                Paging_Control.SetPageSize += Paging_Control_SetPageSize;
+                Paging_Control.SelectPageEvent += Paging_Control_SelectPageEvent;
                 UpdateManager.NeedUpdate();
                 BaseSetManager.RunBiddingSetTask.InitTaskQueue();
                 bidManager.Initialize();
@@ -464,6 +477,36 @@ namespace Miredor.SoftWare.QH360
                 QhApiGlobal_HttpWebResultInvoke(keyValuePair.Key.ToString(), keyValuePair.Value);
             }
         }
+
+        #region 分页
+        /// <summary>
+        /// 列表载入后回到第一页，总数取自推广管理列表
+        /// </summary>
+        void VMainControl_DataLoaded(object sender, EventArgs e)
+        {
+            Paging_Control.RowCountAll = MainControl.VMainControl.TotalCount;
+            Paging_Control.CurrentPage = 1;
+        }
+
+        bool Paging_Control_SetPageSize(int size)
+        {
+            MainControl.VMainControl.PageSize = size;
+            VMainControl_DataLoaded(null, EventArgs.Empty);
+            MainControl.VMainControl.PageIndex = 0;
+            return true;
+        }
+
+        /// <summary>
+        /// 页码从 1 开始，PageIndex 从 0 开始；没有数据时（页码 0）不翻页
+        /// </summary>
+        bool Paging_Control_SelectPageEvent(int number)
+        {
+            if (number < 1)
+                return false;
+            MainControl.VMainControl.PageIndex = number - 1;
+            return true;
+        }
+        #endregion
 
         /// <summary>
         /// 更新报表

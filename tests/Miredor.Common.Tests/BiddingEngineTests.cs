@@ -159,6 +159,24 @@ namespace Miredor.Common.Tests
         }
 
         [Fact]
+        public void SavingRewritesAnEditedBiddingAndDropsItsWaitingTaskAndARefreshedRankIsStored()
+        {
+            Add(1, DateTime.Now.AddHours(1));
+            MBidding bidding = BBidding.GetMBidding(key, "b1");
+            bidding.Ways = EBiddingWays.Mobile;
+            BBidding.Save(key, bidding, new MBiddingRules { Biddinguuid = "b1", AdRankEnd = 4, MaxBid = 2 });
+            BBidding.Save(key, new MBidding { Biddinguuid = "b2", AccountId = 9, KeywordId = 2 }, new MBiddingRules { Biddinguuid = "b2" });
+            Assert.Equal(new[] { 2, 2 }, new[] { BBidding.Table(key).Table.Rows.Count, BBiddingRules.Table(key).Table.Rows.Count });
+            Assert.Equal(EBiddingWays.Mobile, BBidding.GetMBidding(key, "b1").Ways);
+            Assert.Equal(4, BBiddingRules.GetMBiddingRules(key, "b1").AdRankEnd);
+            Assert.Empty(BTask.GetTaskuuidByBiddinguuid(key, "b1"));
+            BManager.ICommand_RankUpdate(DBType.QH360, new MBidding { Biddinguuid = "b1", CurrentPostion = 2, CurrentRank = 1 });
+            bidding = BBidding.GetMBidding(key, "b1");
+            Assert.Equal(new[] { 2, 1 }, new[] { bidding.CurrentPostion, bidding.CurrentRank });
+            Assert.Equal("word1", bidding.Keyword);
+        }
+
+        [Fact]
         public void TheOneOffBidRunsQueuedKeywordsInTheChosenRegionAndCountsThem()
         {
             Add(1, DateTime.Now.AddHours(1));

@@ -29,11 +29,18 @@ namespace Miredor.SoftWare.QH360.Converter
             // A null filter is shown as the "all positions" label, the same as AllPostion.
             if (value == null)
                 return "全部";
+            // A keyword row without a bidding holds DBNull, shown blank.
+            if (value is DBNull)
+                return string.Empty;
             // The cast assumes value is an EPostionType; any other type throws
             // InvalidCastException, which is not caught here.
             EPostionType target = (EPostionType)value;
             switch (target)
             {
+                case EPostionType.Left:
+                    return "左侧";
+                case EPostionType.Right:
+                    return "右侧";
                 case EPostionType.AllPostion:
                     return "全部";
                 case EPostionType.PageInOne:

@@ -30,7 +30,7 @@ namespace Miredor.SoftWare.QH360.Converter
 
             // The pack URI prefix depends on OEMConfig.ConfigInfo.SystemResources, so the
             // GridViewImage folder must exist under that configured resource root.
-            string ImagePath = "pack://application:,,,/" + Elrotix.Common.OEMConfig.ConfigInfo.SystemResources + "/GridViewImage/";
+            string ImagePath = "/" + Elrotix.Common.OEMConfig.ConfigInfo.SystemResources + ";component/GridViewImage/";
             BitmapImage img = null;
             // Scores 1 to 9 use two-digit names, such as "qhs-01-1.png" for score 1 with parameter
             // 1; score 10 becomes "qhs-010-*" rather than "qhs-10-*".
@@ -39,8 +39,8 @@ namespace Miredor.SoftWare.QH360.Converter
                 case 1:
                     if (repairnum == 1)
                     {
-                        // Each image is built with UriKind.Relative even though the string is a
-                        // full pack URI, so resolution of the image depends on that URI form.
+                        // Each image is built with UriKind.Relative from the relative pack path
+                        // "/assembly;component/GridViewImage/…", resolved against the application.
                         img = new BitmapImage(new Uri(ImagePath + "qhs-01-1.png", UriKind.Relative));
                     }
                     else if (repairnum == 2)

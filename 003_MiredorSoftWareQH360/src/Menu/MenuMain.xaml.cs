@@ -31,7 +31,7 @@ namespace Miredor.SoftWare.QH360.Menu {
             [MethodImpl(MethodImplOptions.NoInlining)]
             get { return mode; }
             [MethodImpl(MethodImplOptions.NoInlining)]
-            set { mode = value; }
+            set { mode = value; LogoImage.ShowGray(value == MenuMode.Disable); }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -90,6 +90,7 @@ namespace Miredor.SoftWare.QH360.Menu {
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void DisableEverything() {
+            Mode = MenuMode.Disable;
             Menu_Account.Download_Menu.IsEnabled = false;
             Menu_Account.Upload_Command.IsEnabled = false;
             Menu_Account.Import_Command.IsEnabled = false;
@@ -101,6 +102,7 @@ namespace Miredor.SoftWare.QH360.Menu {
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void EnableEverything() {
+            Mode = MenuMode.Normal;
             Menu_Account.Download_Menu.IsEnabled = true;
             Menu_Account.Upload_Command.IsEnabled = true;
             Menu_Account.Import_Command.IsEnabled = true;

@@ -13,6 +13,7 @@ using Elrotix.Model;
 using Elrotix.Model.Bidding;
 using Miredor.SemPro.POST.Optimization.Change;
 using Miredor.SemPro.POST.Optimization.Create;
+using Miredor.SoftWare.QH360.BiddingManager;
 using Miredor.SoftWare.QH360.MyControl.Bidding.TreeView.ViewModels;
 using Miredor.SoftWare.WPF.Control;
 using Miredor.SoftWare.WPF.MyControl.Optimization;
@@ -208,12 +209,73 @@ namespace Miredor.SoftWare.QH360.MyControl.Bidding
 
         private void Button_StartSelft_Click(object sender, RoutedEventArgs e)
         {
-
+            // 修改勾选行的竞价
+            List<MBidding> targets = BTask.TaskList.Where(t => t.IsChecked).Select(t => new MBidding
+            {
+                Biddinguuid = t.Biddinguuid,
+                CampaignId = t.CampaignId,
+                GroupId = t.GroupId,
+                KeywordId = t.KeywordId,
+                Keyword = t.Keyword
+            }).ToList();
+            if (targets.Count == 0)
+            {
+                MessageBox.Show("请选择要优化的关键词！", "提示", MessageBoxButton.OK);
+                return;
+            }
+            AddBidding window = new AddBidding(targets) { Owner = System.Windows.Application.Current.MainWindow };
+            if (window.ShowDialog() == true)
+            {
+                Monitor_SelectFilter();
+            }
         }
 
         private void Button_RefreshRank_Click(object sender, RoutedEventArgs e)
         {
-
+            string[] biddinguuids = BTask.TaskList.Where(t => t.IsChecked).Select(t => t.Biddinguuid).ToArray();
+            if (biddinguuids.Length == 0)
+            {
+                MessageBox.Show("请选择要刷新排名的关键词！", "提示", MessageBoxButton.OK);
+                return;
+            }
+            if (!BeforeAsync())
+            {
+                return;
+            }
+            // 排名在工作线程上查询（按竞价规则的地域与对手网址），存到竞价后刷新列表
+            ThreadPool.QueueUserWorkItem(state =>
+            {
+                try
+                {
+                    BiddingQH360Instance instance = new BiddingQH360Instance();
+                    foreach (string uuid in biddinguuids)
+                    {
+                        MBidding bidding = BBidding.GetMBidding(_mAccountKey, uuid);
+                        MBiddingRules rule = BBiddingRules.GetMBiddingRules(_mAccountKey, uuid);
+                        if (bidding == null)
+                        {
+                            continue;
+                        }
+                        MADPostion postion = instance.GetADPostionWebManager(bidding.AccountId, bidding.Keyword, null,
+                            rule == null ? null : rule.RivalUrl, rule == null ? BiddingAdRegions.CodeAll : rule.Region);
+                        if (postion != null)
+                        {
+                            bidding.CurrentPostion = (int)postion.Postion;
+                            bidding.CurrentRank = postion.Ranking;
+                            BManager.ICommand_RankUpdate(DBType.QH360, bidding);
+                        }
+                    }
+                }
+                catch (Exception ex)
+                {
+                    MyLog.QH360BiddingAd.Print.Error("刷新排名失败", ex);
+                }
+                finally
+                {
+                    this.Dispatcher.BeginInvoke(new MyDelegate(Monitor_SelectFilter));
+                    AfterAsync();
+                }
+            });
         }
 
         private void Adgroup_Filter_Click(object sender, RoutedEventArgs e)
@@ -327,20 +389,21 @@ namespace Miredor.SoftWare.QH360.MyControl.Bidding
         public void ClickEvenAccount(NacigateState state, NavigateEventArgs args)
         {
             // Every navigation callback below returns early unless the current key is the API type
-            // and the state is Loaded. SelectEventAccount uses the Selected state instead and has
+            // and the state is 竞价监控. SelectEventAccount uses the Selected state instead and has
             // no body after its guard.
-            if (AppData.GetCurrentKey().Type != Elrotix.Model.DBType.API || state != NacigateState.Loaded)
+            if (AppData.GetCurrentKey().Type != Elrotix.Model.DBType.API || state != NacigateState.竞价监控)
                 return;
 
             AppData.FilterEventArgs = args;
 
             if (LeftRecordView.SelectedItem != null)
                 LeftRecordView.SelectedItem.IsSelected = false;
+            Monitor_SelectFilter();
         }
         public void ClickEvenPlan(NacigateState state, NavigateEventArgs args)
         {
 
-            if (AppData.GetCurrentKey().Type != Elrotix.Model.DBType.API || state != NacigateState.Loaded)
+            if (AppData.GetCurrentKey().Type != Elrotix.Model.DBType.API || state != NacigateState.竞价监控)
                 return;
             AppData.FilterEventArgs = args;
 
@@ -360,7 +423,7 @@ namespace Miredor.SoftWare.QH360.MyControl.Bidding
 
         public void ClickEvenGroup(NacigateState state, NavigateEventArgs args)
         {
-            if (AppData.GetCurrentKey().Type != Elrotix.Model.DBType.API || state != NacigateState.Loaded)
+            if (AppData.GetCurrentKey().Type != Elrotix.Model.DBType.API || state != NacigateState.竞价监控)
                 return;
 
             AppData.FilterEventArgs = args;
@@ -369,7 +432,7 @@ namespace Miredor.SoftWare.QH360.MyControl.Bidding
 
         public void ClickEvenSearch(NacigateState state, NavigateEventArgs args)
         {
-            if (AppData.GetCurrentKey().Type != Elrotix.Model.DBType.API || state != NacigateState.Loaded)
+            if (AppData.GetCurrentKey().Type != Elrotix.Model.DBType.API || state != NacigateState.竞价监控)
                 return;
             AppData.FilterEventArgs.SearchText = args.SearchText;
             AppData.FilterEventArgs.SearchTextString = args.SearchTextString;
@@ -396,7 +459,7 @@ namespace Miredor.SoftWare.QH360.MyControl.Bidding
 
         public void SelectEvenSearchTab(NacigateState state, NavigateEventArgs args)
         {
-            if (AppData.GetCurrentKey().Type != Elrotix.Model.DBType.API || state != NacigateState.Loaded)
+            if (AppData.GetCurrentKey().Type != Elrotix.Model.DBType.API || state != NacigateState.竞价监控)
                 return;
             AppData.FilterEventArgs.SearchTab = args.SearchTab;
         }

@@ -1,13 +1,16 @@
 #region
 
+using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using Elrotix.BiddingAd;
 using Elrotix.Bll;
 using Elrotix.Bll.Bidding;
 using Elrotix.Bll.QH360;
+using Elrotix.Common;
 using Elrotix.Model;
 using Elrotix.Model.Bidding;
 using Elrotix.Model.Enum;
@@ -16,6 +19,7 @@ using Elrotix.Model.QH360Data;
 using Elrotix.Model.TreeViewModel;
 using Miredor.Common;
 using Miredor.SoftWare.QH360.MyControl.Bidding.TreeView.ViewModels;
+using Miredor.SoftWare.WPF.Control;
 using static Elrotix.Model.Enum.Base.BaseEnum;
 
 #endregion
@@ -50,6 +54,7 @@ namespace Miredor.SoftWare.QH360.MyControl.Bidding
         {
             InitializeComponent();
             LeftRecordView.SelectedItemChanged += LeftRecordView_SelectedItemChanged;
+            BaseSetManager.RunBiddingSetTask.Completed += RunBiddingSetTask_Completed;
         }
 
         #region 左侧树
@@ -192,7 +197,7 @@ namespace Miredor.SoftWare.QH360.MyControl.Bidding
         }
 
         /// <summary>
-        /// 当前账户未删除的关键词（按计划、推广组、搜索词筛选），带上它的竞价；没有竞价的竞价列为空
+        /// 当前账户未删除的关键词（按计划、推广组、搜索词筛选），带上它的竞价与规则的目标类型；没有竞价的竞价列为空
         /// </summary>
         private DataTable GetKeywordTable(string planUuid, string groupUuid, List<string> searchText, bool searchIsAccurate)
         {
@@ -228,8 +233,10 @@ namespace Miredor.SoftWare.QH360.MyControl.Bidding
             MyDataTable biddings = BBidding.Table(BBidding.BiddingKey);
             foreach (EBidding column in BiddingColumns)
             {
-                table.Columns.Add(column.ToString(), biddings.Table.Columns[column.ToString()].DataType);
+                // 竞价模式以枚举显示（ConverterWays 只认枚举）
+                table.Columns.Add(column.ToString(), column == EBidding.Ways ? typeof(EBiddingWays) : biddings.Table.Columns[column.ToString()].DataType);
             }
+            table.Columns.Add(EBiddingRules.Type.ToString(), typeof(int));
             Dictionary<string, DataRow> biddingByKeyword = LocalDB.Query(biddings, LocalDB.Where(EBidding.AccountID, key.Key), null)
                 .GroupBy(row => row[EBidding.KeywordId.ToString()].ToString())
                 .ToDictionary(g => g.Key, g => g.First());
@@ -240,7 +247,12 @@ namespace Miredor.SoftWare.QH360.MyControl.Bidding
                 {
                     foreach (EBidding column in BiddingColumns)
                     {
-                        row[column.ToString()] = bidding[column.ToString()];
+                        row[column.ToString()] = column == EBidding.Ways ? (object)(EBiddingWays)(int)bidding[column.ToString()] : bidding[column.ToString()];
+                    }
+                    MBiddingRules rule = BBiddingRules.GetMBiddingRules(BBidding.BiddingKey, bidding[EBidding.Biddinguuid.ToString()].ToString());
+                    if (rule != null)
+                    {
+                        row[EBiddingRules.Type.ToString()] = (int)rule.Type;
                     }
                 }
             }
@@ -257,5 +269,68 @@ namespace Miredor.SoftWare.QH360.MyControl.Bidding
         {
             ShowMonitorEvent?.Invoke(sender, e);
         }
+
+        #region 竞价与调价
+        /// <summary>
+        /// 为选中的关键词新增竞价，已有竞价的关键词修改它的竞价
+        /// </summary>
+        private void Button_AddBidding_Click(object sender, RoutedEventArgs e)
+        {
+            List<MBidding> targets = DataGrid_Opt.SelectedItems.Cast<DataRowView>().Select(row => new MBidding
+            {
+                Biddinguuid = row[EBidding.Biddinguuid.ToString()] as string,
+                CampaignId = Convert.ToInt64(row[EKeyWord.PlanId.ToString()]),
+                GroupId = Convert.ToInt64(row[EKeyWord.GroupID.ToString()]),
+                KeywordId = Convert.ToInt64(row[EKeyWord.KeywordId.ToString()]),
+                Keyword = row[EKeyWord.Keyword.ToString()].ToString()
+            }).ToList();
+            if (targets.Count == 0)
+            {
+                MessageDialog.Show("请选择关键词！", "提示");
+                return;
+            }
+            AddBidding window = new AddBidding(targets) { Owner = Application.Current.MainWindow };
+            if (window.ShowDialog() == true)
+            {
+                Option_SelectFilter();
+            }
+        }
+
+        /// <summary>
+        /// 选中的有竞价的关键词在指定地域调价一次
+        /// </summary>
+        private void Button_RankShow_Click(object sender, RoutedEventArgs e)
+        {
+            List<DataRowView> rows = DataGrid_Opt.SelectedItems.Cast<DataRowView>()
+                .Where(row => !(row[EBidding.Biddinguuid.ToString()] is DBNull)).ToList();
+            if (rows.Count == 0)
+            {
+                MessageDialog.Show("请选择已添加竞价的关键词！", "提示");
+                return;
+            }
+            RankShow rankShow = new RankShow(rows.Select(row => row[EKeyWord.KeyWorduuid.ToString()].ToString()).ToList(),
+                rows.Select(row => row[EKeyWord.PlanId.ToString()].ToString()).Distinct().ToList());
+            rankShow.Title = "调价";
+            rankShow.Owner = Application.Current.MainWindow;
+            rankShow.ShowDialog();
+        }
+
+        /// <summary>
+        /// 一批调价结束（工作线程上）：显示调价个数与成功个数，重新载入关键词
+        /// </summary>
+        private void RunBiddingSetTask_Completed(int count, int succeed)
+        {
+            Dispatcher.BeginInvoke(new MyDelegate(() =>
+            {
+                Option_SelectFilter();
+                MonitorMessage message = new MonitorMessage { Title = "调价结果", Owner = Application.Current.MainWindow };
+                message.SucceedNumber(count, succeed);
+                if (message.ShowDialog() == true)
+                {
+                    ShowMonitorEvent?.Invoke(this, new RoutedEventArgs());
+                }
+            }));
+        }
+        #endregion
     }
 }

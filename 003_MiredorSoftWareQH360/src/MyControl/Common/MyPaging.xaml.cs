@@ -201,7 +201,7 @@ namespace Miredor.SoftWare.QH360.MyControl.Common
         /// <summary>
         /// 页数变化格式
         /// </summary>
-        private string pageStringFormat = "第{0}页/共{1}页";
+        private string pageStringFormat = "第{0}页";
         /// <summary>
         /// 共页显示
         /// </summary>

@@ -45,6 +45,35 @@ namespace Elrotix.Bll.Bidding
         }
 
         /// <summary>
+        /// 保存竞价与它的规则：已有的改写全部列，没有的新增；竞价等待执行的任务删除，第一个任务由调用方新建
+        /// </summary>
+        public static void Save(DBKey key, MBidding bidding, MBiddingRules rules)
+        {
+            Save(Table(key), EBidding.Biddinguuid, bidding.Biddinguuid, bidding);
+            Save(BBiddingRules.Table(key), EBiddingRules.Biddinguuid, rules.Biddinguuid, rules);
+            LocalDB.Delete(BTask.Table(key), row => row[ETask.Biddinguuid.ToString()].ToString() == bidding.Biddinguuid
+                && Convert.ToInt32(row[ETask.Status.ToString()]) == (int)ECompleteStatus.None);
+        }
+
+        private static void Save(MyDataTable table, Enum keyColumn, string uuid, object model)
+        {
+            lock (table.Table)
+            {
+                List<DataRow> rows = LocalDB.Query(table, LocalDB.Where(keyColumn, uuid), null);
+                if (rows.Count == 0)
+                {
+                    LocalDB.Insert(table, model);
+                    return;
+                }
+                foreach (DataRow row in rows)
+                {
+                    LocalDB.SetRow(row, model, null);
+                }
+            }
+            LocalDB.Save(table);
+        }
+
+        /// <summary>
         /// 计划下有竞价的推广组，名称取当前账户的推广组
         /// </summary>
         public static List<PriceGroupModel> GetQH360OptimizationGroupsTree(DBKey key, string planUuid)

@@ -53,6 +53,14 @@ namespace Elrotix.Bll.Bidding
         }
 
         /// <summary>
+        /// 保存查到的排名：当前位置（0 无排名，1 主位置，2 侧位置）与当前排名
+        /// </summary>
+        public static void ICommand_RankUpdate(DBType dbType, MBidding model)
+        {
+            SetColumns(BBidding.Table(BBidding.BiddingKey), EBidding.Biddinguuid, model.Biddinguuid, model, EBidding.CurrentPostion, EBidding.CurrentRank);
+        }
+
+        /// <summary>
         /// 新增任务
         /// </summary>
         public static void ICommand_TaskInsert(DBType dbType, MTask task)

@@ -63,6 +63,14 @@ namespace Miredor.SoftWare.WPF.Control.QH360
         }
 
         /// <summary>
+        /// Tag 的文字，名称列 TextBlock 的 Tag（AttachedHelper 按字符串读取）
+        /// </summary>
+        public string TagText
+        {
+            get { return Tag.ToString(); }
+        }
+
+        /// <summary>
         /// 质量度 1～10 折合为 1～5 颗星
         /// </summary>
         public int quality

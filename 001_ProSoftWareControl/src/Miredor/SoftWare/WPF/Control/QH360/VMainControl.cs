@@ -529,7 +529,12 @@ namespace Miredor.SoftWare.WPF.Control.QH360
                 names = names.Concat(new[] { "展示", "ImpressionData", "点击", "ClickData", "消费", "CostData" }).ToArray();
             }
             names = names.Concat(new[] { "状态", "Status" }).ToArray();
-            for (int i = 0; i < names.Length; i += 2)
+            // 名称列：删除的行显示删除线（样式 NameStyle）
+            FrameworkElementFactory name = new FrameworkElementFactory(typeof(System.Windows.Controls.TextBlock));
+            name.SetBinding(System.Windows.Controls.TextBlock.TextProperty, new Binding("[" + names[1] + "]"));
+            name.SetValue(FrameworkElement.StyleProperty, control.Resources["NameStyle"]);
+            columns.Add(new GridViewColumn { Header = names[0], CellTemplate = new DataTemplate { VisualTree = name } });
+            for (int i = 2; i < names.Length; i += 2)
             {
                 columns.Add(new GridViewDataColumn { Header = names[i], DataMemberBinding = new Binding("[" + names[i + 1] + "]") });
             }
