@@ -7,10 +7,15 @@ using System.Net.Http;
 using Elrotix.API.QH360.SDK.API;
 using Elrotix.API.QH360.SDK.Model;
 using Elrotix.Bll;
+using Elrotix.Bll.ImportExport;
+using Elrotix.Bll.ImportExport.QH360;
 using Elrotix.Bll.QH360;
 using Elrotix.Model;
 using Elrotix.Model.Enum;
+using Elrotix.Model.Enum.Base;
+using Elrotix.Model.ImportExport;
 using Elrotix.Model.QH360Data;
+using LumenWorks.Framework.IO.Csv;
 using Miredor.BLL;
 using Miredor.Model;
 using Miredor.SemPro;
@@ -89,6 +94,27 @@ namespace Miredor.Common.Tests
             Assert.Equal(newId.ToString(), BKeyWord.GetListByUuid(key, newId.ToString()).KeyWorduuid);
             QH360MKeyword gone;
             Assert.Equal(90001, new APIKeyword { AuthHeader = server.HeaderA }.getInfoById(10002, out gone).ResultCode);
+        }
+
+        [Fact]
+        public void AnImportedPlanGroupAndKeywordAreUploadedUnderTheIdsTheirParentsGet()
+        {
+            BPromotion.Download(key, 1001, server.HeaderA);
+            List<ColumnItem> columns = QH360ImportColumnsAdapter.ImportAllColumns;
+            using (CsvReader reader = new CsvReader(new StringReader("推广计划名称,推广组名称,关键词,出价\r\n新计划,新组,新词,1.5\r\n"), true, ','))
+            {
+                DataTable table = ColumnItemsForTable.CreateTableByCSVColumnName(reader.GetFieldHeaders().ToList(), columns);
+                AccountImport.Import(key, reader, table, columns, BaseEnum.ImportType.Add);
+            }
+            Assert.Null(BPromotion.Upload(key, server.HeaderA).Failures);
+            DataRow word = BKeyWord.Table(key).Select().Single(r => r["Keyword"].ToString() == "新词");
+            QH360MKeyword online;
+            QH360MGroup group;
+            Assert.Null(new APIKeyword { AuthHeader = server.HeaderA }.getInfoById((long)word["KeywordId"], out online).Failures);
+            Assert.Null(new APIGroup { AuthHeader = server.HeaderA }.getInfoById(online.groupId, out group).Failures);
+            Assert.Equal(new object[] { "新组", word["PlanId"] }, new object[] { group.name, group.campaignId });
+            // the other tests share the stand-in's account
+            new APICampaign { AuthHeader = server.HeaderA }.deleteById(group.campaignId);
         }
 
         [Fact]

@@ -98,7 +98,7 @@ namespace Miredor.Common.Tests
 
             AppData.QH360ClientUserManag.setFirst(NewUser(2, "two", null));
             Assert.Equal(2, AppGlobal.CurrentUserList[0].AccountID);
-            Assert.Equal(2, AppGlobal.CurrentUser.AccountID);
+            AppGlobal.SetCurrentUser(AppGlobal.CurrentUserList[0]);
             DBKey key = AppData.GetCurrentKey();
             Assert.Equal(DBType.API, key.Type);
             Assert.Equal("2", key.Key);

@@ -58,8 +58,19 @@ namespace Miredor.Common.Tests
             AppData.QH360ClientUserManag.AddUser(user);
             AppGlobal.SetCurrentUser(user);
             AppData.GetCurrentUser().Use = BaseEnum.UseType.Pro;
-            new MyProServer().BeginUserLoginCheck();
+            string level = SEMConfig.LogLevel;
+            SEMConfig.LogLevel = "INFO";
+            try
+            {
+                new MyProServer().BeginUserLoginCheck();
+            }
+            finally
+            {
+                SEMConfig.LogLevel = level;
+            }
             Assert.Equal(BaseEnum.UseType.ProTry, AppData.GetCurrentUser().Use);
+            // the refusal is the service's answer, not a failed call
+            Assert.Contains("未购买正式版", File.ReadAllText(Path.Combine(MyLog.LogPath, DateTime.Now.ToString("yyyy-MM-dd") + ".log")));
         }
 
         [Fact]

@@ -220,48 +220,5 @@ namespace Miredor.Common.Tests
             Assert.Equal(2, quotas.Count);
             Assert.Equal(quotas[0] - 1, quotas[1]);
         }
-
-        [Fact]
-        public void UploadedStructureIsListedUpdatedAndDeleted()
-        {
-            APICampaign campaigns = new APICampaign { AuthHeader = server.HeaderA };
-            APIGroup groups = new APIGroup { AuthHeader = server.HeaderA };
-            long campaignId, groupId, keywordId, creativeId;
-            campaigns.add(new QH360MCampaign { name = "上传计划", budget = 50, region = new List<string> { "110000" } }, out campaignId);
-            groups.add(new QH360MGroup { campaignId = campaignId, name = "上传组", price = 1.0 }, out groupId);
-            new APIKeyword { AuthHeader = server.HeaderA }.add(new QH360MKeyword { groupId = groupId, word = "上传关键词", price = 1.1, matchType = "exact" }, out keywordId);
-            new APICreative { AuthHeader = server.HeaderA }.add(new QH360MCreative { groupId = groupId, title = "标题", description = "描述", url = "http://u.example/" }, out creativeId);
-
-            List<QH360MCampaign> campaignList;
-            List<QH360MKeyword> keywordList;
-            List<QH360MCreative> creativeList;
-            campaigns.getList(out campaignList);
-            new APIKeyword { AuthHeader = server.HeaderA }.getListByGroupId(groupId, out keywordList);
-            new APICreative { AuthHeader = server.HeaderA }.getListByGroupId(groupId, out creativeList);
-            Assert.Contains(campaignList, c => c.id == campaignId && c.status == "Effective" && c.region[0] == "110000");
-            Assert.Equal(keywordId, keywordList.Single().id);
-            Assert.Equal(creativeId, creativeList.Single().id);
-
-            QH360MCampaign campaign;
-            Assert.Null(campaigns.update(new QH360MCampaign { id = campaignId, name = "改名", budget = 60, status = "PausePut" }).Failures);
-            campaigns.getInfoById(campaignId, out campaign);
-            Assert.Equal("PausePut", campaign.status);
-            Assert.Null(campaigns.deleteById(campaignId).Failures);
-            QH360MGroup group;
-            Assert.NotEqual(0, groups.getInfoById(groupId, out group).ResultCode);
-        }
-
-        [Fact]
-        public void KeywordReportIsComputedPerKeywordPerDay()
-        {
-            APIReport api = new APIReport { AuthHeader = server.HeaderA };
-            List<QH360MKeywordReport> first, second;
-            Assert.Null(api.getKeywordReport(new DateTime(2024, 5, 1), new DateTime(2024, 5, 7), out first).Failures);
-            api.getKeywordReport(new DateTime(2024, 5, 1), new DateTime(2024, 5, 7), out second);
-            List<QH360MKeywordReport> rows = first.Where(r => r.keywordId == 10001).ToList();
-            Assert.Equal(7, rows.Select(r => r.date).Distinct().Count());
-            Assert.All(rows, r => Assert.Equal(Math.Round(r.clicks * 2.0, 2), r.cost));
-            Assert.Equal(first.Select(r => r.views + ":" + r.cost), second.Select(r => r.views + ":" + r.cost));
-        }
     }
 }

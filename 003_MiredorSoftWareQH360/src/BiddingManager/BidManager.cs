@@ -49,8 +49,7 @@ namespace Miredor.SoftWare.QH360.BiddingManager
         private DateTime PauseTime;
 
         /// <summary>
-        /// Only the default-rule timer is started in Initialize; the real-time timer is never
-        /// created here.
+        /// Initialize starts both timers: the default rule and the real-time rule.
         /// </summary>
         public BidManager()
         {
@@ -65,6 +64,7 @@ namespace Miredor.SoftWare.QH360.BiddingManager
             BManager.Initialize();
             //任务调度周期用默认规则
             TimerCreateTask = new Timer(new TimerCallback(TimerCreateTask_CallBack), false, 0, Timeout.Infinite);
+            TimerRunTask = new Timer(new TimerCallback(TimerRunTask_CallBack), true, 0, Timeout.Infinite);
         }
 
         /// <summary>

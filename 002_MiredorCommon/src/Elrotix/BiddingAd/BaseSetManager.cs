@@ -148,27 +148,15 @@ namespace Elrotix.BiddingAd
         private Thread worker;
         private int count;
         private int succeed;
+        /// <summary>
+        /// 一批中两个关键词之间最多等待的毫秒数
+        /// </summary>
+        private const int BatchWait = 500;
         #endregion
 
-        #region 属性与事件
+        #region 事件
         /// <summary>
-        /// 本批已调价的关键词数
-        /// </summary>
-        public int Count
-        {
-            get { return count; }
-        }
-
-        /// <summary>
-        /// 本批调价成功的关键词数
-        /// </summary>
-        public int Succeed
-        {
-            get { return succeed; }
-        }
-
-        /// <summary>
-        /// 队列空时引发（在工作线程上），参数为本批的调价个数与成功个数
+        /// 一批调价结束时引发（在工作线程上），参数为本批的调价个数与成功个数
         /// </summary>
         public event Action<int, int> Completed;
         #endregion
@@ -197,7 +185,8 @@ namespace Elrotix.BiddingAd
 
         private void Work()
         {
-            foreach (BaseSetManager.SetKeywordModule module in queue.GetConsumingEnumerable())
+            BaseSetManager.SetKeywordModule module = queue.Take();
+            while (true)
             {
                 bool ok = false;
                 try
@@ -214,7 +203,8 @@ namespace Elrotix.BiddingAd
                     succeed++;
                 }
                 BaseSetManager.SetKeywordDictionary.Remove(module);
-                if (queue.Count == 0)
+                // 调价窗口逐个加入关键词：稍等仍没有新词，这一批才算结束
+                if (!queue.TryTake(out module, BatchWait))
                 {
                     int batch = count, done = succeed;
                     count = 0;
@@ -231,6 +221,7 @@ namespace Elrotix.BiddingAd
                     {
                         MyLog.BiddingAd.Print.Error("调价完成通知出错", ex);
                     }
+                    module = queue.Take();
                 }
             }
         }

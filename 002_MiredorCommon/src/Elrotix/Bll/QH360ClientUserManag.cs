@@ -1,8 +1,10 @@
 using System;
 using System.Data;
 using System.Linq;
+using Elrotix.Bll.Bidding;
 using Elrotix.Common;
 using Elrotix.Model;
+using Elrotix.Model.Bidding;
 using Miredor.BLL;
 using Miredor.BLL.ConfigDB;
 using Miredor.Common;
@@ -45,7 +47,7 @@ namespace Elrotix.Bll
         }
 
         /// <summary>
-        /// 把账户设为最近登录，并设为当前账户
+        /// 把账户设为最近登录，排到账户列表的第一位（程序启动时它成为当前账户）
         /// </summary>
         public void setFirst(ModelUser user)
         {
@@ -61,7 +63,6 @@ namespace Elrotix.Bll
                 row["LoginNumber"] = (int)row["LoginNumber"] + 1;
             }
             LocalDB.Save(table);
-            AppGlobal.SetCurrentUser(BUser.ToModelUser(row));
         }
         #endregion
 
@@ -119,6 +120,10 @@ namespace Elrotix.Bll
                 if (deleteData)
                 {
                     LocalDB.Delete(new DBKey { Type = DBType.API, Key = id.ToString() });
+                    // 账户的竞价在共用的竞价库中
+                    string[] biddings = LocalDB.Query(BBidding.Table(BBidding.BiddingKey), LocalDB.Where(EBidding.AccountID, id), null)
+                        .Select(r => r[EBidding.Biddinguuid.ToString()].ToString()).ToArray();
+                    BBidding.DelectByBiddinguuid(BBidding.BiddingKey, biddings, null);
                 }
                 lock (table.Table)
                 {

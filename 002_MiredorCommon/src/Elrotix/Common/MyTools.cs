@@ -44,7 +44,7 @@ namespace Elrotix.Common
         }
 
         [DllImport("kernel32.dll")]
-        private static extern bool SetProcessWorkingSetSize(IntPtr process, int minimumSize, int maximumSize);
+        private static extern bool SetProcessWorkingSetSize(IntPtr process, nint minimumSize, nint maximumSize);
     }
 
     /// <summary>

@@ -159,9 +159,12 @@ namespace Elrotix.Bll.Bidding
             LocalDB.Delete(BTask.Table(key), row => biddinguuids.Contains(row[bidding].ToString()));
             LocalDB.Delete(BBiddingRules.Table(key), row => biddinguuids.Contains(row[bidding].ToString()));
             LocalDB.Delete(Table(key), row => biddinguuids.Contains(row[bidding].ToString()));
-            foreach (MTaskAll item in BTask.TaskList.Where(t => biddinguuids.Contains(t.Biddinguuid)).ToList())
+            lock (BTask.TaskList)
             {
-                BTask.TaskList.Remove(item);
+                foreach (MTaskAll item in BTask.TaskList.Where(t => biddinguuids.Contains(t.Biddinguuid)).ToList())
+                {
+                    BTask.TaskList.Remove(item);
+                }
             }
         }
         #endregion

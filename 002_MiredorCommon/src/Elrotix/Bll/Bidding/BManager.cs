@@ -40,8 +40,11 @@ namespace Elrotix.Bll.Bidding
         /// </summary>
         public static void ICommand_BiddingUpdate(DBType dbType, MBidding model)
         {
+            MBidding stored = BBidding.GetMBidding(BBidding.BiddingKey, model.Biddinguuid);
+            // 运行期间用户暂停的竞价保持暂停，只有开启竞价才取消暂停
+            bool paused = stored != null && stored.BiddingPause == EBiddingPause.Pause;
             SetColumns(BBidding.Table(BBidding.BiddingKey), EBidding.Biddinguuid, model.Biddinguuid, model,
-                EBidding.KeywordStatus, EBidding.BiddingPause, EBidding.BiddingStatus);
+                paused ? new Enum[] { EBidding.KeywordStatus } : new Enum[] { EBidding.KeywordStatus, EBidding.BiddingPause, EBidding.BiddingStatus });
         }
 
         /// <summary>

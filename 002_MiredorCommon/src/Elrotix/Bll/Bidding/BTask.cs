@@ -72,10 +72,13 @@ namespace Elrotix.Bll.Bidding
                     CurrentPrice = bidding.CurrentPrice
                 };
             }).ToList();
-            taskList.Clear();
-            foreach (MTaskAll item in rows)
+            lock (taskList)
             {
-                taskList.Add(item);
+                taskList.Clear();
+                foreach (MTaskAll item in rows)
+                {
+                    taskList.Add(item);
+                }
             }
         }
 
@@ -84,7 +87,13 @@ namespace Elrotix.Bll.Bidding
         /// </summary>
         public static void UpdateTaskALLStateAndPause(string biddinguuid, EBiddingStatus status, EBiddingPause pause)
         {
-            foreach (MTaskAll item in taskList.Where(t => t.Biddinguuid == biddinguuid).ToList())
+            MTaskAll[] items;
+            // 竞价线程调用时界面可能正在刷新列表
+            lock (taskList)
+            {
+                items = taskList.Where(t => t.Biddinguuid == biddinguuid).ToArray();
+            }
+            foreach (MTaskAll item in items)
             {
                 item.BiddingStatus = status;
                 item.BiddingPause = pause;

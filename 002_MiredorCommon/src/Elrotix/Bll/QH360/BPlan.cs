@@ -60,7 +60,7 @@ namespace Elrotix.Bll.QH360
             foreach (DataRow row in GetPlansTable(key, user.AccountID, planSorts).Rows)
             {
                 PlanModel plan = new PlanModel { UUID = row[EPlan.PlanId.ToString()].ToString(), DisplayName = row[EPlan.PlanName_EN.ToString()].ToString(), Parent = account };
-                foreach (DataRow group in BGroup.GetGroupsTable(key, plan.UUID, groupSorts).Select("isdelete=0"))
+                foreach (DataRow group in BGroup.GetGroupsTable(key, plan.UUID, groupSorts).Select().Where(g => (int)g[EGroup.isdelete.ToString()] == 0))
                 {
                     plan.Children.Add(new GroupModel { UUID = group[EGroup.GroupId.ToString()].ToString(), DisplayName = group[EGroup.GroupName_CN.ToString()].ToString(), Parent = plan });
                 }

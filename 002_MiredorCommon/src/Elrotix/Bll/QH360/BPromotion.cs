@@ -231,13 +231,13 @@ namespace Elrotix.Bll.QH360
 
         /// <summary>
         /// 把复制的行作为新增行粘贴：计划粘贴到账户，推广组粘贴到计划，关键词和创意粘贴到推广组；
-        /// 新行的标识为新 GUID，360 ID 为 0，报表数据清零。目标计划或推广组未选定或尚未上传（ID 为 0）时不粘贴，返回 0。
+        /// 新行的标识为新 GUID，360 ID 为 0，报表数据清零。目标计划或推广组未选定或尚未上传（ID 不大于 0）时不粘贴，返回 0。
         /// </summary>
         public static int Paste(DBKey key, DataTable clip, long accountId, long planId, long groupId)
         {
             Type kind = Kinds.First(k => k.Name == clip.TableName);
             bool inGroup = kind == typeof(EKeyWord) || kind == typeof(ECreative);
-            if ((kind != typeof(EPlan) && planId == 0) || (inGroup && groupId == 0))
+            if ((kind != typeof(EPlan) && planId <= 0) || (inGroup && groupId <= 0))
             {
                 return 0;
             }
@@ -337,6 +337,7 @@ namespace Elrotix.Bll.QH360
                 foreach (DataRow row in table.Select().Where(r => Convert.ToInt32(r[OnlineType]) != (int)QH360Enum.OnlineType.Note))
                 {
                     QH360Enum.OnlineType type = (QH360Enum.OnlineType)Convert.ToInt32(row[OnlineType]);
+                    string oldId = row[IdColumn(kind)].ToString();
                     long id;
                     Result result = Send(header, kind, row, type, out id);
                     if (result.Failures != null)
@@ -350,6 +351,21 @@ namespace Elrotix.Bll.QH360
                         foreach (Type child in Kinds.Skip(Array.IndexOf(Kinds, kind) + 1))
                         {
                             LocalDB.Delete(Table(key, child), r => r[IdColumn(kind)].ToString() == id.ToString());
+                        }
+                    }
+                    if (type == QH360Enum.OnlineType.新增 && (kind == typeof(EPlan) || kind == typeof(EGroup)))
+                    {
+                        // 其下新增的行改指向接口给的新 ID，随后上传
+                        foreach (Type child in Kinds.Skip(Array.IndexOf(Kinds, kind) + 1))
+                        {
+                            MyDataTable children = Table(key, child);
+                            lock (children.Table)
+                            {
+                                foreach (DataRow r in children.Select().Where(r => r[IdColumn(kind)].ToString() == oldId))
+                                {
+                                    r[IdColumn(kind)] = id;
+                                }
+                            }
                         }
                     }
                     lock (table.Table)

@@ -8,6 +8,8 @@ namespace Elrotix.Model.Bidding
     public class MTaskAll : INotifyPropertyChanged
     {
         private bool isChecked;
+        private EBiddingPause biddingPause;
+        private EBiddingStatus biddingStatus;
 
         /// <summary>
         /// 勾选，与列表的选中同步
@@ -18,10 +20,7 @@ namespace Elrotix.Model.Bidding
             set
             {
                 isChecked = value;
-                if (PropertyChanged != null)
-                {
-                    PropertyChanged(this, new PropertyChangedEventArgs("IsChecked"));
-                }
+                OnPropertyChanged("IsChecked");
             }
         }
 
@@ -41,9 +40,28 @@ namespace Elrotix.Model.Bidding
 
         public EBiddingWays Ways { get; set; }
 
-        public EBiddingPause BiddingPause { get; set; }
+        /// <summary>
+        /// 竞价线程运行后更新
+        /// </summary>
+        public EBiddingPause BiddingPause
+        {
+            get { return biddingPause; }
+            set
+            {
+                biddingPause = value;
+                OnPropertyChanged("BiddingPause");
+            }
+        }
 
-        public EBiddingStatus BiddingStatus { get; set; }
+        public EBiddingStatus BiddingStatus
+        {
+            get { return biddingStatus; }
+            set
+            {
+                biddingStatus = value;
+                OnPropertyChanged("BiddingStatus");
+            }
+        }
 
         public int CurrentPostion { get; set; }
 
@@ -52,5 +70,13 @@ namespace Elrotix.Model.Bidding
         public double CurrentPrice { get; set; }
 
         public event PropertyChangedEventHandler PropertyChanged;
+
+        private void OnPropertyChanged(string name)
+        {
+            if (PropertyChanged != null)
+            {
+                PropertyChanged(this, new PropertyChangedEventArgs(name));
+            }
+        }
     }
 }

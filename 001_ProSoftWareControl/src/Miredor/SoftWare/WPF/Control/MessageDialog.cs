@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Windows;
 
 namespace Miredor.SoftWare.WPF.Control
@@ -23,14 +24,23 @@ namespace Miredor.SoftWare.WPF.Control
         }
 
         /// <summary>
-        /// A box with an owner is shown on the owner's thread, since callers also report from
-        /// worker threads.
+        /// A box is shown on the UI thread, since callers also report from worker threads; without an
+        /// owner it belongs to the active window, so it is not hidden behind a modal dialog.
         /// </summary>
         public static MessageBoxResult Show(Window owner, string message, string caption, MessageBoxButton button, MessageBoxImage icon)
         {
             if (owner == null)
             {
-                return MessageBox.Show(message, caption, button, icon);
+                Application app = Application.Current;
+                if (app == null)
+                {
+                    return MessageBox.Show(message, caption, button, icon);
+                }
+                return app.Dispatcher.Invoke(() =>
+                {
+                    Window active = app.Windows.OfType<Window>().FirstOrDefault(w => w.IsActive);
+                    return active == null ? MessageBox.Show(message, caption, button, icon) : MessageBox.Show(active, message, caption, button, icon);
+                });
             }
             return owner.Dispatcher.Invoke(() => MessageBox.Show(owner, message, caption, button, icon));
         }

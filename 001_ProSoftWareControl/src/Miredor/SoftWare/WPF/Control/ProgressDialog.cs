@@ -1,6 +1,7 @@
 using System;
 using System.Threading;
 using System.Windows;
+using Elrotix.Log;
 using Miredor.SoftWare.WPF.Control.QH360;
 using Miredor.SoftWare.WPF.Control.QH360.UserWindow;
 
@@ -30,14 +31,22 @@ namespace Miredor.SoftWare.WPF.Control
             {
                 load.Owner = owner;
             }
+            bool done = false;
+            // 工作结束前不能关闭进度窗体
+            load.Closing += (sender, e) => e.Cancel = !done;
             ThreadPool.QueueUserWorkItem(state =>
             {
                 try
                 {
                     work();
                 }
+                catch (Exception ex)
+                {
+                    MyLog.Windows.Print.Error(title, ex);
+                }
                 finally
                 {
+                    done = true;
                     // Queued on the UI thread, so it runs inside the dialog's loop even when the
                     // work ends before ShowDialog below is reached.
                     load.Dispatcher.BeginInvoke(new Action(load.Close));

@@ -428,7 +428,8 @@ namespace Miredor.SoftWare.WPF.Control.QH360
         private void Navigate(Type newKind, NacigateModel newPlan, NacigateModel newGroup)
         {
             Show(newKind, newPlan, newGroup);
-            if (TreeSelectionChanged != null)
+            // 账户一级的关键词或推广组列表不通知导航：导航回到账户时会改回计划列表
+            if (TreeSelectionChanged != null && (plan != null || newKind == typeof(EPlan)))
             {
                 BaseEnum.FilterType type = group != null ? BaseEnum.FilterType.Group : plan != null ? BaseEnum.FilterType.Plan : BaseEnum.FilterType.Account;
                 TreeSelectionChanged(this, new NavigateEventArgs { SearchType = type, CurrentPlan = plan, CurrentGroup = group });

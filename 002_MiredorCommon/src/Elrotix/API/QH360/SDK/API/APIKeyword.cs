@@ -50,11 +50,14 @@ namespace Elrotix.API.QH360.SDK.API
         /// <param name="price">出价</param>
         /// <param name="url">访问地址</param>
         /// <param name="status">状态</param>
-        /// <param name="newId">修改后的关键词ID</param>
+        /// <param name="newId">修改后的关键词ID；失败时仍为原ID</param>
         /// <returns></returns>
         public Result update(long id, string word, double price, string url, string status, out long newId)
         {
-            return QhApiGlobal.Post(AuthHeader, "keyword", "update", new { id, word, price, url, status }, out newId);
+            long? returned;
+            Result result = QhApiGlobal.Post(AuthHeader, "keyword", "update", new { id, word, price, url, status }, out returned);
+            newId = result.Failures == null && returned.HasValue ? returned.Value : id;
+            return result;
         }
 
         /// <summary>

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Elrotix.API.QH360.SDK.Common;
 using Elrotix.API.QH360.SDK.Model;
 
@@ -24,7 +25,7 @@ namespace Elrotix.API.QH360.SDK.API
         /// <returns></returns>
         public Result getKeywordReport(DateTime startDate, DateTime endDate, out List<QH360MKeywordReport> models)
         {
-            return QhApiGlobal.Post(AuthHeader, "report", "keyword", new { startDate = startDate.ToString("yyyy-MM-dd"), endDate = endDate.ToString("yyyy-MM-dd") }, out models);
+            return QhApiGlobal.Post(AuthHeader, "report", "keyword", new { startDate = startDate.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture), endDate = endDate.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture) }, out models);
         }
     }
 }
