@@ -7,6 +7,7 @@ using Elrotix.Bll.ImportExport.QH360;
 using Elrotix.Bll.ImportExport.Sogou;
 using Elrotix.Model;
 using Elrotix.Model.ImportExport;
+using Elrotix.Model.QH360Data;
 
 namespace Elrotix.Bll.ImportExport
 {
@@ -67,6 +68,37 @@ namespace Elrotix.Bll.ImportExport
         /// <summary>
         /// 一列：CSV 标题与账户结构的列
         /// </summary>
+        /// <summary>
+        /// 只导出计划和推广组的列
+        /// </summary>
+        private static readonly Enum[] FrameworkColumns = { EPlan.PlanName_EN, EPlan.Budget, EGroup.GroupName_CN, EGroup.Price };
+
+        /// <summary>
+        /// 基础数据的列：计划、推广组与关键词
+        /// </summary>
+        private static readonly Enum[] BaseColumns = { EPlan.PlanName_EN, EGroup.GroupName_CN, EKeyWord.Keyword, EKeyWord.Price, EKeyWord.MatchType, EKeyWord.Url };
+
+        /// <summary>
+        /// 从一个平台的全部列中取只有计划和推广组的列（标题沿用该平台的）
+        /// </summary>
+        internal static List<ColumnItem> Framework(List<ColumnItem> all)
+        {
+            return Pick(all, FrameworkColumns);
+        }
+
+        /// <summary>
+        /// 从一个平台的全部列中取基础数据的列（标题沿用该平台的）
+        /// </summary>
+        internal static List<ColumnItem> Base(List<ColumnItem> all)
+        {
+            return Pick(all, BaseColumns);
+        }
+
+        private static List<ColumnItem> Pick(List<ColumnItem> all, Enum[] columns)
+        {
+            return columns.Select(c => all.First(item => item.ColumnName == Name(c))).ToList();
+        }
+
         internal static ColumnItem Item(string caption, Enum column)
         {
             return new ColumnItem { Caption = caption, ColumnName = Name(column) };

@@ -16,13 +16,7 @@ namespace Elrotix.Bll.ImportExport.Sogou
         {
             get
             {
-                return new List<ColumnItem>
-                {
-                    ColumnItemsForTable.Item("推广计划名称", EPlan.PlanName_EN),
-                    ColumnItemsForTable.Item("每日预算", EPlan.Budget),
-                    ColumnItemsForTable.Item("推广组名称", EGroup.GroupName_CN),
-                    ColumnItemsForTable.Item("推广组出价", EGroup.Price)
-                };
+                return ColumnItemsForTable.Framework(ExportAllColumns);
             }
         }
 
@@ -33,15 +27,7 @@ namespace Elrotix.Bll.ImportExport.Sogou
         {
             get
             {
-                return new List<ColumnItem>
-                {
-                    ColumnItemsForTable.Item("推广计划名称", EPlan.PlanName_EN),
-                    ColumnItemsForTable.Item("推广组名称", EGroup.GroupName_CN),
-                    ColumnItemsForTable.Item("关键词", EKeyWord.Keyword),
-                    ColumnItemsForTable.Item("关键词出价", EKeyWord.Price),
-                    ColumnItemsForTable.Item("匹配方式", EKeyWord.MatchType),
-                    ColumnItemsForTable.Item("关键词访问URL", EKeyWord.Url)
-                };
+                return ColumnItemsForTable.Base(ExportAllColumns);
             }
         }
 
