@@ -78,18 +78,6 @@ namespace LumenWorks.Framework.IO.Csv
         public event EventHandler<ParseErrorEventArgs> ParseError;
 
         /// <summary>
-        /// 字段数：有标题时为标题数，否则为当前记录的字段数
-        /// </summary>
-        public int FieldCount
-        {
-            get
-            {
-                ReadHeaders();
-                return headers != null ? headers.Length : (record == null ? 0 : record.Length);
-            }
-        }
-
-        /// <summary>
         /// 当前记录的序号（标题之后从0起，含跳过的记录）
         /// </summary>
         public long CurrentRecordIndex

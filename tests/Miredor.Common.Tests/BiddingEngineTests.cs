@@ -68,12 +68,10 @@ namespace Miredor.Common.Tests
         public BiddingEngineTests()
         {
             SEMConfig.DataPath = dataPath;
-            LocalDB.Reset();
         }
 
         public void Dispose()
         {
-            LocalDB.Reset();
             if (Directory.Exists(dataPath))
             {
                 Directory.Delete(dataPath, true);
@@ -86,9 +84,9 @@ namespace Miredor.Common.Tests
         void Add(int n, DateTime begin, EBiddingPause pause = EBiddingPause.Start)
         {
             string uuid = "b" + n;
-            BBidding.Insert(key, new MBidding { Biddinguuid = uuid, AccountId = 9, CampaignId = 1, GroupId = 2, KeywordId = n, Keyword = "word" + n, BiddingPause = pause,
-                StartDate = DateTime.Today.AddDays(-1), EndDate = DateTime.Today.AddDays(7) });
-            BBiddingRules.Insert(key, new MBiddingRules { Biddinguuid = uuid, AdRankEnd = 2, Strategy = EBiddingRulesStrategy.Steady, Step = 0.5, MinBid = 0.3, MaxBid = 5, Region = "1" });
+            BBidding.Save(key, new MBidding { Biddinguuid = uuid, AccountId = 9, CampaignId = 1, GroupId = 2, KeywordId = n, Keyword = "word" + n, BiddingPause = pause,
+                StartDate = DateTime.Today.AddDays(-1), EndDate = DateTime.Today.AddDays(7) },
+                new MBiddingRules { Biddinguuid = uuid, AdRankEnd = 2, Strategy = EBiddingRulesStrategy.Steady, Step = 0.5, MinBid = 0.3, MaxBid = 5, Region = "1" });
             BManager.ICommand_TaskInsert(DBType.QH360, new MTask { Taskuuid = "t" + n, Biddinguuid = uuid, Status = ECompleteStatus.None, BeginTime = begin, EndTime = begin.AddDays(1) });
         }
 

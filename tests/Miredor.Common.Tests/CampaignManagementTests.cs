@@ -42,15 +42,13 @@ namespace Miredor.Common.Tests
         {
             this.server = server;
             SEMConfig.DataPath = dataPath;
-            LocalDB.Reset();
         }
 
         public void Dispose()
         {
-            LocalDB.Reset();
-            if (Directory.Exists(dataPath))
+            if (Directory.Exists(SEMConfig.DataPath))
             {
-                Directory.Delete(dataPath, true);
+                Directory.Delete(SEMConfig.DataPath, true);
             }
         }
 
@@ -67,10 +65,10 @@ namespace Miredor.Common.Tests
             Assert.Equal(new[] { "110000", "310000" }, Elrotix.Common.MyJson.Deserialize<List<string>>(BPlan.GetListRegionByIndex(key, new[] { "11" }).Single().RegionsBackup));
             Assert.Equal(3, BPlan.GetAccountTree(key, new Elrotix.Model.LocalData.MUser { AccountID = 1001 }).Children.Single(p => p.UUID == "11").Children.Count);
             BPromotion.Delete(key, typeof(EKeyWord), new[] { "10001" });
-            LocalDB.Reset();
+            LocalDataTests.Reload();
             Assert.Equal((int)QH360Enum.OnlineType.删除, Keyword(10001)["OnlineType"]);
             BPromotion.Restore(key, typeof(EKeyWord), new[] { "10001" });
-            LocalDB.Reset();
+            LocalDataTests.Reload();
             Assert.Equal((int)QH360Enum.OnlineType.Note, Keyword(10001)["OnlineType"]);
         }
 

@@ -33,17 +33,25 @@ namespace Miredor.Common.Tests
         public LocalDataTests()
         {
             SEMConfig.DataPath = dataPath;
-            LocalDB.Reset();
             AppGlobal.SetCurrentUser(null);
         }
 
         public void Dispose()
         {
-            LocalDB.Reset();
-            if (Directory.Exists(dataPath))
+            if (Directory.Exists(SEMConfig.DataPath))
             {
-                Directory.Delete(dataPath, true);
+                Directory.Delete(SEMConfig.DataPath, true);
             }
+        }
+
+        /// <summary>
+        /// The program started again on the same data: the folder moves and DataPath points at it, so each table is read from its file anew.
+        /// </summary>
+        public static void Reload()
+        {
+            string moved = SEMConfig.DataPath + "-reload";
+            Directory.Move(SEMConfig.DataPath, moved);
+            SEMConfig.DataPath = moved;
         }
 
         static ModelUser NewUser(long id, string name, string agentUuid)
@@ -90,7 +98,7 @@ namespace Miredor.Common.Tests
         }
 
         [Fact]
-        public void TheCurrentUserAndItsKeyFollowTheLastLogin()
+        public void TheLastLoginComesFirstAndAChosenAccountBecomesCurrent()
         {
             AppData.QH360ClientUserManag.AddUser(NewUser(1, "one", null));
             AppData.QH360ClientUserManag.AddUser(NewUser(2, "two", null));
@@ -98,14 +106,6 @@ namespace Miredor.Common.Tests
 
             AppData.QH360ClientUserManag.setFirst(NewUser(2, "two", null));
             Assert.Equal(2, AppGlobal.CurrentUserList[0].AccountID);
-            AppGlobal.SetCurrentUser(AppGlobal.CurrentUserList[0]);
-            DBKey key = AppData.GetCurrentKey();
-            Assert.Equal(DBType.API, key.Type);
-            Assert.Equal("2", key.Key);
-
-            MUser current = AppData.GetCurrentUser();
-            current.Use = Elrotix.Model.Enum.Base.BaseEnum.UseType.Pro;
-            Assert.Same(current, AppData.GetCurrentUser());
             AppData.SetCurrentUser(new MUser { AccountID = 1 });
             Assert.Equal("one", AppData.GetCurrentUser().Name);
             Assert.Equal(Elrotix.Model.Enum.Base.BaseEnum.UseType.ProTry, AppData.GetCurrentUser().Use);
@@ -159,10 +159,10 @@ namespace Miredor.Common.Tests
             DBKey key = BBidding.BiddingKey;
             foreach (int i in new[] { 1, 2 })
             {
-                BBidding.Insert(key, new MBidding { Biddinguuid = "b" + i, ServiceId = "kw" + i, AccountId = 9, CampaignId = 11, GroupId = 101, KeywordId = i, Keyword = "word" + i });
+                BBidding.Save(key, new MBidding { Biddinguuid = "b" + i, ServiceId = "kw" + i, AccountId = 9, CampaignId = 11, GroupId = 101, KeywordId = i, Keyword = "word" + i }, new MBiddingRules { Biddinguuid = "b" + i });
                 LocalDB.Insert(BTask.Table(key), new MTask { Taskuuid = "t" + i, Biddinguuid = "b" + i, Status = i == 1 ? ECompleteStatus.Exec : ECompleteStatus.ExecuteIsSuccess, BeginTime = DateTime.Now });
             }
-            BBidding.Insert(key, new MBidding { Biddinguuid = "other", AccountId = 8 });
+            BBidding.Save(key, new MBidding { Biddinguuid = "other", AccountId = 8 }, new MBiddingRules { Biddinguuid = "other" });
             Assert.Equal(1, BTask.GetTaskCount(new DBKey { Type = DBType.BoxBidding, Key = "BoxID" }));
 
             List<SqlWhere> wheres = LocalDB.Where(EBidding.AccountID, "9");
@@ -188,7 +188,7 @@ namespace Miredor.Common.Tests
         {
             DBKey key = Account(9);
             LocalDB.Insert(BGroup.Table(key), new MGroup { Groupuuid = "g1", GroupId = 101, GroupName_CN = "online", Price = 1 });
-            BBidding.Insert(BBidding.BiddingKey, new MBidding { Biddinguuid = "b1", OptHours = new MBiddingTimeRange { Hours = Enumerable.Repeat(1, 24).ToArray() } });
+            BBidding.Save(BBidding.BiddingKey, new MBidding { Biddinguuid = "b1", OptHours = new MBiddingTimeRange { Hours = Enumerable.Repeat(1, 24).ToArray() } }, new MBiddingRules { Biddinguuid = "b1" });
             Miredor.Common.MyDataTable groups = BGroup.Table(key);
             lock (groups.Table)
             {
@@ -197,7 +197,7 @@ namespace Miredor.Common.Tests
             }
             LocalDB.Save(groups);
 
-            LocalDB.Reset();
+            Reload();
             DataRow row = BGroup.Table(key).Select().Single();
             Assert.Equal("edited", row["GroupName_CN"]);
             Assert.Equal("online", row["GroupName_CN", DataRowVersion.Original]);

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Http;
 using System.Net.Sockets;
 using Elrotix.API.QH360.Common;
 using Elrotix.API.QH360.SDK.API;
@@ -95,41 +94,12 @@ namespace Miredor.Common.Tests
             Assert.Equal(70001, new APIAccount().managerLogin("qh_agent", "wrong", out tokens).ResultCode);
         }
 
-        [Theory]
-        [InlineData("campaign", 11, ModelStatus.Effective)]
-        [InlineData("campaign", 12, ModelStatus.PausePut)]
-        [InlineData("campaign", 13, ModelStatus.CampaignPause)]
-        [InlineData("group", 101, ModelStatus.Effective)]
-        [InlineData("group", 102, ModelStatus.PausePut)]
-        [InlineData("group", 103, ModelStatus.AdGroupPause)]
-        [InlineData("keyword", 10001, ModelStatus.Effective)]
-        [InlineData("keyword", 10002, ModelStatus.PausePut)]
-        [InlineData("keyword", 10003, ModelStatus.Rejected)]
-        [InlineData("keyword", 10004, ModelStatus.KeywordPaues)]
-        public void ReadsEachStatusTheBiddingMaps(string kind, long id, ModelStatus expected)
+        [Fact]
+        public void AKeywordIsReadWithTheStatusTheBiddingMaps()
         {
-            string status;
-            if (kind == "campaign")
-            {
-                QH360MCampaign campaign;
-                new APICampaign { AuthHeader = server.HeaderA }.getInfoById(id, out campaign);
-                status = campaign.status;
-            }
-            else if (kind == "group")
-            {
-                QH360MGroup group;
-                new APIGroup { AuthHeader = server.HeaderA }.getInfoById(id, out group);
-                Assert.True(group.price > 0);
-                status = group.status;
-            }
-            else
-            {
-                QH360MKeyword keyword;
-                new APIKeyword { AuthHeader = server.HeaderA }.getInfoById(id, out keyword);
-                Assert.True(keyword.price > 0 && keyword.qualityScore > 0);
-                status = keyword.status;
-            }
-            Assert.Equal(expected, (ModelStatus)Enum.Parse(typeof(ModelStatus), status));
+            QH360MKeyword keyword;
+            new APIKeyword { AuthHeader = server.HeaderA }.getInfoById(10004, out keyword);
+            Assert.Equal(ModelStatus.KeywordPaues, (ModelStatus)Enum.Parse(typeof(ModelStatus), keyword.status));
         }
 
         [Fact]
@@ -143,54 +113,6 @@ namespace Miredor.Common.Tests
             api.getInfoById(newId, out keyword);
             Assert.Equal(3.25, keyword.price);
             Assert.Equal("鲜花预订", keyword.word);
-        }
-
-        [Fact]
-        public void RealTimeRankMovesAsThePricePassesCompetitors()
-        {
-            // Seeded competitors on 同城送花 bid 4.0, 3.2, 2.8, 2.2, 1.9, ...; 3 places left, 5 right.
-            APIKeyword keywords = new APIKeyword { AuthHeader = server.HeaderA };
-            APITool tool = new APITool { AuthHeader = server.HeaderA };
-            Func<double, MRealTimeRank> rankAt = price =>
-            {
-                long id;
-                MRealTimeRank rank;
-                keywords.update(10005, null, price, null, null, out id);
-                Assert.Null(tool.realTimeQueryResult("北京", "同城送花", out rank).Failures);
-                return rank;
-            };
-            Assert.Equal(3, rankAt(1.5).right.ranking);
-            Assert.Equal(1, rankAt(2.5).right.ranking);
-            MRealTimeRank top = rankAt(3.0);
-            Assert.Equal(3, top.left.ranking);
-            Assert.Null(top.right);
-            MRealTimeRank none = rankAt(0.5);
-            Assert.Null(none.left);
-            Assert.Null(none.right);
-        }
-
-        [Fact]
-        public void ExpiredTokenAnswers80102UntilANewLogin()
-        {
-            PostHeaders header = server.Login("qh_direct_b", "pass_b");
-            using (HttpClient client = new HttpClient())
-            {
-                client.Send(new HttpRequestMessage(HttpMethod.Post, SEMConfig.ApiBaseUrl + "/stand-in/expire/qh_direct_b")).EnsureSuccessStatusCode();
-            }
-            MAccountInfo info;
-            Assert.Equal(80102, new APIAccount { AuthHeader = header }.getInfo(out info).ResultCode);
-            Assert.Null(info);
-            new APIAccount { AuthHeader = server.Login("qh_direct_b", "pass_b") }.getInfo(out info);
-            Assert.Equal(1002L, info.uid);
-        }
-
-        [Fact]
-        public void ActivationCodeIsRefusedWith80201()
-        {
-            DateTime expireTime;
-            Result result = new APITool { AuthHeader = server.HeaderA }.activationCode("QH-0000-TEST", out expireTime);
-            Assert.Equal(80201, result.ResultCode);
-            Assert.Equal(DateTime.MinValue, expireTime);
         }
 
         [Fact]

@@ -108,17 +108,6 @@ namespace Elrotix.Bll
             }
         }
 
-        /// <summary>
-        /// 关闭全部已读入的表，下次使用时重新读文件
-        /// </summary>
-        public static void Reset()
-        {
-            lock (SyncRoot)
-            {
-                Tables.Clear();
-            }
-        }
-
         private static DataTable CreateTable(Type columns, Type model)
         {
             DataTable table = new DataTable(columns.Name);

@@ -37,14 +37,6 @@ namespace Elrotix.Bll.Bidding
         }
 
         /// <summary>
-        /// 新增竞价
-        /// </summary>
-        public static void Insert(DBKey key, MBidding bidding)
-        {
-            LocalDB.Insert(Table(key), bidding);
-        }
-
-        /// <summary>
         /// 保存竞价与它的规则：已有的改写全部列，没有的新增；竞价等待执行的任务删除，第一个任务由调用方新建
         /// </summary>
         public static void Save(DBKey key, MBidding bidding, MBiddingRules rules)
@@ -187,14 +179,6 @@ namespace Elrotix.Bll.Bidding
         {
             DataRow row = LocalDB.Query(Table(key), LocalDB.Where(EBiddingRules.Biddinguuid, biddinguuid), null).FirstOrDefault();
             return row == null ? null : LocalDB.ToModel<MBiddingRules>(row);
-        }
-
-        /// <summary>
-        /// 新增规则
-        /// </summary>
-        public static void Insert(DBKey key, MBiddingRules rules)
-        {
-            LocalDB.Insert(Table(key), rules);
         }
 
         /// <summary>
