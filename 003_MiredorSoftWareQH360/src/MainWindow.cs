@@ -52,6 +52,7 @@ namespace Miredor.SoftWare.QH360
             MiredorIndex = new MiredorMain();
             MiredorIndex.Owner = this;
             MiredorIndex.Initialize();
+            MiredorIndex.AccountSwitching += MiredorIndex.AccountWindow_Click;//切换账户：选择账户后重新载入
             ThreadPool.QueueUserWorkItem(new WaitCallback(Server_UserLoginCheck));
             this.My_Content.Children.Add(MiredorIndex);
             this.WindowState = System.Windows.WindowState.Maximized;

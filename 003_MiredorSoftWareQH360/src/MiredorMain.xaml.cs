@@ -315,7 +315,7 @@ namespace Miredor.SoftWare.QH360
             windw.ShowDialog();
         }
 
-        private void AccountWindow_Click(object sender, RoutedEventArgs e)
+        internal void AccountWindow_Click(object sender, RoutedEventArgs e)
         {
             AccountWindow windw = new AccountWindow();
 
@@ -323,11 +323,13 @@ namespace Miredor.SoftWare.QH360
 
             windw.Owner = Application.Current.MainWindow;//主窗口设置为父窗口
 
+            ModelUser current = AppGlobal.CurrentUser;
             bool? showDialog = windw.ShowDialog();
 
             // ShowDialog returns a nullable value; reading .Value assumes the window always sets
-            // DialogResult, and a null result would throw here.
-            if (showDialog.Value)
+            // DialogResult, and a null result would throw here. Deleting the current account makes
+            // the next one current, so that also reloads; with none left it stays disabled.
+            if (showDialog.Value || (AppGlobal.CurrentUser != current && AppGlobal.CurrentUser != null))
             {
                 // Controls are only re-enabled when at least one account exists after the dialog
                 // closes; otherwise they stay disabled from DisableEverythingEvent.
@@ -596,7 +598,8 @@ namespace Miredor.SoftWare.QH360
 
         private void Login_Change_Click(object sender, RoutedEventArgs e)
         {
-            // Switching accounts is left to the host. With no subscriber the button does nothing.
+            // Switching accounts is left to the host: MainWindow opens the account window here, as
+            // 账户 › 打开 does.
             if (AccountSwitching != null)
             {
                 AccountSwitching(sender, e);

@@ -112,6 +112,17 @@ namespace Miredor.Common.Tests
         }
 
         [Fact]
+        public void ASavedPasswordIsReadBackAsTyped()
+        {
+            // The login window stores the password encrypted; 重新登录 fills the box from the saved account.
+            ModelUser user = NewUser(1, "direct", null);
+            user.Password = Elrotix.Common.Encryptor.MyEncryption("pass_a");
+            AppData.QH360ClientUserManag.AddUser(user);
+            LocalDB.Reset();
+            Assert.Equal("pass_a", Elrotix.Common.Encryptor.MyDecryption(AppGlobal.CurrentUserList.Single(u => u.AccountID == 1).Password));
+        }
+
+        [Fact]
         public void StructureIsReadBackThroughTheMonitorsConditions()
         {
             DBKey key = Account(9);

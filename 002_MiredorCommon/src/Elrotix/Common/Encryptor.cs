@@ -24,5 +24,19 @@ namespace Elrotix.Common
                 return Convert.ToBase64String(aes.EncryptCbc(data, aes.IV));
             }
         }
+
+        /// <summary>
+        /// AES 解密：MyEncryption 的逆运算，返回原文
+        /// </summary>
+        public static string MyDecryption(string text)
+        {
+            using (Aes aes = Aes.Create())
+            {
+                aes.Key = Key;
+                aes.IV = new byte[16];
+                byte[] data = Convert.FromBase64String(text);
+                return Encoding.UTF8.GetString(aes.DecryptCbc(data, aes.IV));
+            }
+        }
     }
 }

@@ -480,7 +480,7 @@ namespace Miredor.SoftWare.QH360.MyControl.Account
 				ModelUser user = Miredor.BLL.AppGlobal.CurrentUserList.FirstOrDefault(b => b.AccountID.Equals(userValue.ID));
 				if (user != null)
 				{
-					this.TextBox_Password.Password = user.Password;
+					this.TextBox_Password.Password = Encryptor.MyDecryption(user.Password);
 				}
 			}
 			else

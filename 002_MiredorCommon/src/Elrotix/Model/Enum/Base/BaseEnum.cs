@@ -46,20 +46,20 @@ namespace Elrotix.Model.Enum.Base
         }
 
         /// <summary>
-        /// 导航状态与当前界面
+        /// 导航状态与当前界面（导航栏的 qd… 是三个界面的另一个名字）
         /// </summary>
         public enum NacigateState
         {
             NotVisible,
-            qdOverview,
             qdPlanInfo,
-            qdList,
-            qdGroupList,
             Loaded,
             Selected,
             推广管理,
             竞价优化,
-            竞价监控
+            竞价监控,
+            qdOverview = 推广管理,
+            qdList = 竞价优化,
+            qdGroupList = 竞价监控
         }
 
         /// <summary>
