@@ -118,7 +118,7 @@ namespace Miredor.Common.Tests
             ModelUser user = NewUser(1, "direct", null);
             user.Password = Elrotix.Common.Encryptor.MyEncryption("pass_a");
             AppData.QH360ClientUserManag.AddUser(user);
-            LocalDB.Reset();
+            Reload();
             Assert.Equal("pass_a", Elrotix.Common.Encryptor.MyDecryption(AppGlobal.CurrentUserList.Single(u => u.AccountID == 1).Password));
         }
 
