@@ -103,9 +103,9 @@ namespace Miredor.SoftWare.WPF.Control
         private void InitKeyEvent()
         {
             RoutedCommand lc_Plus = TryFindResource("CtrlA") as RoutedUICommand;
-            RoutedCommand lc_CtrlC = TryFindResource("CtrlA") as RoutedUICommand;
-            RoutedCommand lc_CtrlX = TryFindResource("CtrlA") as RoutedUICommand;
-            RoutedCommand lc_CtrlV = TryFindResource("CtrlA") as RoutedUICommand;
+            RoutedCommand lc_CtrlC = TryFindResource("CtrlC") as RoutedUICommand;
+            RoutedCommand lc_CtrlX = TryFindResource("CtrlX") as RoutedUICommand;
+            RoutedCommand lc_CtrlV = TryFindResource("CtrlV") as RoutedUICommand;
             RoutedCommand lc_CtrlDelete = TryFindResource("Delete") as RoutedUICommand;
 
             if (lc_Plus != null)

@@ -89,7 +89,7 @@ namespace Miredor.Common.Tests
             BBidding.Insert(key, new MBidding { Biddinguuid = uuid, AccountId = 9, CampaignId = 1, GroupId = 2, KeywordId = n, Keyword = "word" + n, BiddingPause = pause,
                 StartDate = DateTime.Today.AddDays(-1), EndDate = DateTime.Today.AddDays(7) });
             BBiddingRules.Insert(key, new MBiddingRules { Biddinguuid = uuid, AdRankEnd = 2, Strategy = EBiddingRulesStrategy.Steady, Step = 0.5, MinBid = 0.3, MaxBid = 5, Region = "1" });
-            BManager.ICommand_TaskInsert(DBType.QH360, new MTask { Taskuuid = "t" + n, Biddinguuid = uuid, Status = ECompleteStatus.None, BeginTime = begin, EndTime = begin.AddDays(1) });
+            BManager.ICommand_TaskInsert(DBType.QH360, new MTask { Taskuuid = "t" + n, Biddinguuid = uuid, Status = ECompleteStatus.None, BeginTime = begin, EndTime = begin.AddDays(1), Priority = 1 });
         }
 
         [Fact]
@@ -130,6 +130,30 @@ namespace Miredor.Common.Tests
             Assert.Equal(new object[] { 0.5, 1.0, 2, 3 }, new[] { "CurrentPrice", "GetPrice", "Post", "Ranking" }.Select(c => log.Rows[0][c]));
             MBidding bidding = BBidding.GetMBidding(key, "b1");
             Assert.Equal(new object[] { 1, 2, 3.0 }, new object[] { bidding.CurrentPostion, bidding.CurrentRank, bidding.CurrentPrice });
+        }
+
+        [Fact]
+        public void ViewingTheBiddingShowsTheTaskThatRanNotTheNextOne()
+        {
+            Add(1, DateTime.Now);
+            MRunTask task = BidTemplate.GetRunBidTask(DBType.QH360, Ways);
+            task.Task.Status = new BidTemplate(DBType.QH360, new FakeBidding(), null).RunBidTask(task);
+            BManager.ICommand_TaskUpdate(DBType.QH360, task.Task);
+            BManager.ICommand_TaskInsert(DBType.QH360, new MTask { Taskuuid = "t2", Biddinguuid = "b1", Status = ECompleteStatus.None, BeginTime = DateTime.Now.AddMinutes(30) });
+            MTask shown = BTask.GetLastRunTask(key, "b1");
+            Assert.Equal(new object[] { "t1", ECompleteStatus.ExecuteIsSuccess }, new object[] { shown.Taskuuid, shown.Status });
+            Assert.Equal(6, BTaskLog.GetTableByTaskuuid(key, shown.Taskuuid).Rows.Count);
+        }
+
+        [Fact]
+        public void PausingARunningBiddingEndsItsTask()
+        {
+            Add(1, DateTime.Now);
+            MRunTask task = BidTemplate.GetRunBidTask(DBType.QH360, Ways);
+            BBidding.BiddingPause(key, new[] { "b1" });
+            FakeBidding fake = new FakeBidding();
+            Assert.Equal(ECompleteStatus.ExecuteIsSuccess, new BidTemplate(DBType.QH360, fake, null).RunBidTask(task));
+            Assert.Equal(0, fake.Writes);
         }
 
         [Fact]

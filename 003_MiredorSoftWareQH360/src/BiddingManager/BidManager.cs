@@ -188,7 +188,9 @@ namespace Miredor.SoftWare.QH360.BiddingManager
             BManager.ICommand_BiddingUpdate(dbType, model);
 
             //更新推广暂停时间。（24小时制）
-            BTask.UpdateTaskALLStateAndPause(runTask.Bidding.Biddinguuid, biddingStatus, model.BiddingPause);
+            // 显示保存的暂停与状态：运行期间用户暂停的竞价保持暂停
+            MBidding stored = BBidding.GetMBidding(BBidding.BiddingKey, model.Biddinguuid) ?? model;
+            BTask.UpdateTaskALLStateAndPause(runTask.Bidding.Biddinguuid, stored.BiddingStatus, stored.BiddingPause);
             //更新任务状态
             MTask task = new MTask();
             task.Taskuuid = runTask.Task.Taskuuid;

@@ -187,6 +187,22 @@ namespace Miredor.SoftWare.QH360.Converter
         }
     }
     /// <summary>
+    /// 把竞价模式转为汉字
+    /// </summary>
+    [ValueConversion(typeof(EBiddingWays), typeof(string))]
+    public class ConverterBiddingWays : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            return value is EBiddingWays ? ((EBiddingWays)value).GetAttachBinderData() : string.Empty;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            throw new NotSupportedException();
+        }
+    }
+    /// <summary>
     /// 把竞价暂停转为汉字
     /// </summary>
     [ValueConversion(typeof(EBiddingPause), typeof(string))]

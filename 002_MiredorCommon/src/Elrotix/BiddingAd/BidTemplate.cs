@@ -164,7 +164,7 @@ namespace Elrotix.BiddingAd
         #region 执行
         /// <summary>
         /// 执行任务：验证计划、推广组、关键词，再逐轮查询规则地域的排名并按策略调价，每轮记一条任务日志。
-        /// 到达目标排名或出价已到上下限时返回 ExecuteIsSuccess，时段结束返回 TimeIsUp，竞价结束返回 BiddingIsEnd，
+        /// 到达目标排名、出价已到上下限或用户暂停了竞价时返回 ExecuteIsSuccess，时段结束返回 TimeIsUp，竞价结束返回 BiddingIsEnd，
         /// 验证或出价失败返回其状态，排名查询失败或出错返回 ErrAccountQH360；最多 MaxRounds 轮。
         /// </summary>
         public ECompleteStatus RunBidTask(MRunTask task)
@@ -225,6 +225,11 @@ namespace Elrotix.BiddingAd
                 if (!IsOpen(model, now))
                 {
                     return ECompleteStatus.TimeIsUp;
+                }
+                // 用户在执行中暂停了竞价；一次性调价（Priority 0）不受暂停限制
+                if (task.Task.Priority > 0 && BBidding.GetMBidding(key, model.Biddinguuid)?.BiddingPause == EBiddingPause.Pause)
+                {
+                    return ECompleteStatus.ExecuteIsSuccess;
                 }
                 MADPostion postion = GetPostion(model, rule, urls);
                 if (postion == null)

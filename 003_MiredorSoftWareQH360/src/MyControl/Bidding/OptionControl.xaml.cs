@@ -233,7 +233,7 @@ namespace Miredor.SoftWare.QH360.MyControl.Bidding
             MyDataTable biddings = BBidding.Table(BBidding.BiddingKey);
             foreach (EBidding column in BiddingColumns)
             {
-                // 竞价模式以枚举显示（ConverterWays 只认枚举）
+                // 竞价模式以枚举显示（ConverterBiddingWays 只认枚举）
                 table.Columns.Add(column.ToString(), column == EBidding.Ways ? typeof(EBiddingWays) : biddings.Table.Columns[column.ToString()].DataType);
             }
             table.Columns.Add(EBiddingRules.Type.ToString(), typeof(int));

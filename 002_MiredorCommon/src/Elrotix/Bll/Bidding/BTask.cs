@@ -47,6 +47,14 @@ namespace Elrotix.Bll.Bidding
         }
 
         /// <summary>
+        /// 竞价最近执行过的任务（跳过等待执行的下次任务）；没有时返回空
+        /// </summary>
+        public static MTask GetLastRunTask(DBKey key, string biddinguuid)
+        {
+            return GetTaskuuidByBiddinguuid(key, biddinguuid).FirstOrDefault(t => t.Status != ECompleteStatus.None);
+        }
+
+        /// <summary>
         /// 按竞价的条件和排序刷新监控列表：每个竞价一行，带它最近的任务
         /// </summary>
         public static void GetTaskAll(DBKey key, List<SqlWhere> wheres, List<SqlSort> sorts)

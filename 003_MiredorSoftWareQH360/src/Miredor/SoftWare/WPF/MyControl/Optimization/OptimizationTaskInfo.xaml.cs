@@ -173,12 +173,11 @@ namespace Miredor.SoftWare.WPF.MyControl.Optimization
                         break;
                 }
             }
-            List<Elrotix.Model.Bidding.MTask> mTaskuuid = Elrotix.Bll.Bidding.BTask.GetTaskuuidByBiddinguuid(dbKey, Biddinguuid);
-            if (mTaskuuid == null || mTaskuuid.Count == 0)
+            // Only the latest task that ran is considered, both here and in the monitoring log; the
+            // next task, still waiting, has no result yet.
+            Elrotix.Model.Bidding.MTask mTask = Elrotix.Bll.Bidding.BTask.GetLastRunTask(dbKey, Biddinguuid);
+            if (mTask == null)
                 return;
-            // Only the first task returned for this bidding is considered, both here and in the
-            // monitoring log.
-            Elrotix.Model.Bidding.MTask mTask = mTaskuuid[0];
             // A failure reason is shown only when the bidding status is not False, Null or
             // CurrentStrategy. The task's numeric Status is read as an ECompleteStatus.
             if (mTask != null && BiddingStatus != Elrotix.Model.Bidding.EBiddingStatus.False
@@ -319,12 +318,11 @@ namespace Miredor.SoftWare.WPF.MyControl.Optimization
             {
                 return;
             }
-            // The log belongs to the first task of this bidding. No task means no log rows and no
-            // start or end time.
-            List<Elrotix.Model.Bidding.MTask> mTaskuuid = Elrotix.Bll.Bidding.BTask.GetTaskuuidByBiddinguuid(dbKey, Biddinguuid);
-            if (mTaskuuid == null || mTaskuuid.Count == 0)
+            // The log belongs to the latest task of this bidding that ran. No such task means no log
+            // rows and no start or end time.
+            Elrotix.Model.Bidding.MTask mTask = Elrotix.Bll.Bidding.BTask.GetLastRunTask(dbKey, Biddinguuid);
+            if (mTask == null)
                 return;
-            Elrotix.Model.Bidding.MTask mTask = mTaskuuid[0];
             System.Data.DataTable dtLog = Elrotix.Bll.Bidding.BTaskLog.GetTableByTaskuuid(dbKey, mTask.Taskuuid);
             int index = 0;
             if (dtLog == null)
