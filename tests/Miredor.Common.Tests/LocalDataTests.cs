@@ -47,7 +47,7 @@ namespace Miredor.Common.Tests
         /// <summary>
         /// The program started again on the same data: the folder moves and DataPath points at it, so each table is read from its file anew.
         /// </summary>
-        public static void Reload()
+        internal static void Reload()
         {
             string moved = SEMConfig.DataPath + "-reload";
             Directory.Move(SEMConfig.DataPath, moved);
