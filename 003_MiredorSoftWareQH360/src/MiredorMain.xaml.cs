@@ -363,6 +363,9 @@ namespace Miredor.SoftWare.QH360
             ImportWindow windw = new ImportWindow();
             windw.Owner = Application.Current.MainWindow;//主窗口设置为父窗口
             windw.ShowDialog();
+            // 与下载一样，回到账户重新载入列表
+            MainControl.VMainControl.LoadDataSource();
+            Navigate_Control.SetNavigateChild_Method(this, new NavigateEventArgs { SearchType = Elrotix.Model.Enum.Base.BaseEnum.FilterType.Account });
         }
 
         private void Downloan_Click(object sender, RoutedEventArgs e)

@@ -15,6 +15,7 @@ using Elrotix.Model.Enum;
 using Elrotix.Model.Enum.Base;
 using Elrotix.Model.ImportExport;
 using Elrotix.Model.QH360Data;
+using Elrotix.Model.QH360Data.Search;
 using LumenWorks.Framework.IO.Csv;
 using Miredor.BLL;
 using Miredor.Model;
@@ -57,6 +58,24 @@ namespace Miredor.Common.Tests
         DataRow Keyword(long id)
         {
             return BKeyWord.Table(key).Select().SingleOrDefault(r => (long)r["KeywordId"] == id);
+        }
+
+        ImportResult Import(string csv, BaseEnum.ImportType type)
+        {
+            List<ColumnItem> columns = QH360ImportColumnsAdapter.ImportAllColumns;
+            using (CsvReader reader = new CsvReader(new StringReader(csv), true, ','))
+            {
+                return AccountImport.Import(key, reader, ColumnItemsForTable.CreateTableByCSVColumnName(reader.GetFieldHeaders().ToList(), columns), columns, type);
+            }
+        }
+
+        string[] Online(long groupId)
+        {
+            List<QH360MKeyword> words;
+            List<QH360MCreative> ideas;
+            new APIKeyword { AuthHeader = server.HeaderA }.getListByGroupId(groupId, out words);
+            new APICreative { AuthHeader = server.HeaderA }.getListByGroupId(groupId, out ideas);
+            return words.Select(k => k.word).Concat(ideas.Select(c => c.title)).OrderBy(t => t).ToArray();
         }
 
         [Fact]
@@ -115,6 +134,51 @@ namespace Miredor.Common.Tests
             Assert.Equal(new object[] { "新组", word["PlanId"] }, new object[] { group.name, group.campaignId });
             // the other tests share the stand-in's account
             new APICampaign { AuthHeader = server.HeaderA }.deleteById(group.campaignId);
+        }
+
+        [Fact]
+        public void AViewFiltersKeywordListsOnly()
+        {
+            BPromotion.Download(key, 1001, server.HeaderA);
+            List<SearchModel> view = new List<SearchModel>
+            {
+                new SearchModel { ColumnName = "Keyword", Search = SearchSign.SearchLikeString, Value = "%玫瑰%" },
+                new SearchModel { ColumnName = "Price", Search = SearchSign.EqualTo, Value = "2" }
+            };
+            Assert.Equal(3, BPromotion.GetList(key, typeof(EGroup), 11, 0, null, false, view).Rows.Count);
+            Assert.Equal("玫瑰花速递", BPromotion.GetList(key, typeof(EKeyWord), 0, 0, null, false, view).Rows.Cast<DataRow>().Single()["Keyword"]);
+        }
+
+        [Fact]
+        public void DeletingOrRestoringANewPlanTakesItsNewGroupsAndKeywords()
+        {
+            BPromotion.Download(key, 1001, server.HeaderA);
+            Import("推广计划名称,推广组名称,关键词\r\n新计划,新组,新词\r\n新计划2,新组2,新词2\r\n", BaseEnum.ImportType.Add);
+            Func<string, string[]> plan = name => new[] { BPlan.Table(key).Select().Single(r => r["PlanName_EN"].ToString() == name)["Planuuid"].ToString() };
+            BPromotion.Delete(key, typeof(EPlan), plan("新计划"));
+            BPromotion.Restore(key, typeof(EPlan), plan("新计划2"));
+            Assert.Null(BPromotion.Upload(key, server.HeaderA).Failures);
+        }
+
+        [Fact]
+        public void ACopiedGroupIsPastedAndUploadedWithItsKeywordsAndCreatives()
+        {
+            BPromotion.Download(key, 1001, server.HeaderA);
+            BPromotion.Paste(key, BPromotion.Copy(key, typeof(EGroup), new[] { "101" }), 1001, 12, 0);
+            Assert.Null(BPromotion.Upload(key, server.HeaderA).Failures);
+            List<QH360MGroup> groups;
+            new APIGroup { AuthHeader = server.HeaderA }.getListByCampaignId(12, out groups);
+            long copy = groups.Single(g => g.name == "玫瑰").id;
+            Assert.Equal(Online(101), Online(copy));
+            // the other tests share the stand-in's account
+            new APIGroup { AuthHeader = server.HeaderA }.deleteById(copy);
+        }
+
+        [Fact]
+        public void CreativeFieldsTheUploadDoesNotSendAreNotImported()
+        {
+            BPromotion.Download(key, 1001, server.HeaderA);
+            Assert.Equal(0, Import("推广计划名称,推广组名称,创意标题,创意描述2,显示URL\r\n鲜花速递,玫瑰,鲜花预订优惠,全场九折,flowers.example\r\n", BaseEnum.ImportType.Edit).Edited);
         }
 
         [Fact]

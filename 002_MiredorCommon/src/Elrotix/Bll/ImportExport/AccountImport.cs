@@ -59,13 +59,13 @@ namespace Elrotix.Bll.ImportExport
     {
         #region 字段
         /// <summary>
-        /// 导入时写入的列；其余列（状态、质量度）只读
+        /// 导入时写入的列；其余列（状态、质量度，上传不带的创意描述2、显示URL）只读
         /// </summary>
         private static readonly HashSet<string> Writable = new HashSet<string>(new System.Enum[]
         {
             EPlan.PlanName_EN, EPlan.Budget, EGroup.GroupName_CN, EGroup.Price,
             EKeyWord.Keyword, EKeyWord.Price, EKeyWord.MatchType, EKeyWord.Url,
-            ECreative.Title, ECreative.Description1, ECreative.Description2, ECreative.DisplayUrl, ECreative.DestinationUrl
+            ECreative.Title, ECreative.Description1, ECreative.DestinationUrl
         }.Select(ColumnItemsForTable.Name));
         #endregion
 
@@ -334,7 +334,7 @@ namespace Elrotix.Bll.ImportExport
         /// <summary>
         /// 临时ID：比表中最小的ID和0都小1
         /// </summary>
-        private static long NewId(MyDataTable data, System.Enum column)
+        internal static long NewId(MyDataTable data, object column)
         {
             return Math.Min(0, data.Select().Select(r => (long)r[column.ToString()]).DefaultIfEmpty(0).Min()) - 1;
         }

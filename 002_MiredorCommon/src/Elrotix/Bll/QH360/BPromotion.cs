@@ -7,6 +7,7 @@ using System.Text;
 using Elrotix.API.QH360.Common;
 using Elrotix.API.QH360.SDK.API;
 using Elrotix.API.QH360.SDK.Model;
+using Elrotix.Bll.ImportExport;
 using Elrotix.Common;
 using Elrotix.Model;
 using Elrotix.Model.Enum;
@@ -95,7 +96,7 @@ namespace Elrotix.Bll.QH360
         #region 列表
         /// <summary>
         /// 计划或推广组下（ID 为 0 时不限）某种结构的行，按名称排序；words 不为空时只取名称含其中一个词的（exact 为整词相等），
-        /// view 为查询视图的条件，只用本表有的列。计划与推广组的行带上其下关键词报表数据的合计。
+        /// view 为查询视图的条件，只用于关键词。计划与推广组的行带上其下关键词报表数据的合计。
         /// </summary>
         public static DataTable GetList(DBKey key, Type kind, long planId, long groupId, List<string> words, bool exact, List<SearchModel> view)
         {
@@ -123,7 +124,7 @@ namespace Elrotix.Bll.QH360
                     }).ToList()
                 });
             }
-            foreach (SearchModel item in (view ?? new List<SearchModel>()).Where(v => v.ColumnName != null && table.Table.Columns.Contains(v.ColumnName)))
+            foreach (SearchModel item in (view ?? new List<SearchModel>()).Where(v => kind == typeof(EKeyWord) && v.ColumnName != null && table.Table.Columns.Contains(v.ColumnName)))
             {
                 wheres.Add(new SqlWhere { ColumnName = item.ColumnName, Search = item.Search, Value = item.Value });
             }
@@ -221,17 +222,29 @@ namespace Elrotix.Bll.QH360
 
         #region 本地修改
         /// <summary>
-        /// 复制选中的行；返回的表名为种类（列枚举名），粘贴时用
+        /// 复制选中的行；返回的表名为种类（列枚举名），粘贴时用。计划、推广组连同其下未标记删除的行，
+        /// 每个种类一个表，放在返回的表所在的 DataSet 中
         /// </summary>
         public static DataTable Copy(DBKey key, Type kind, IEnumerable<string> uuids)
         {
             MyDataTable table = Table(key, kind);
-            return LocalDB.ToTable(table, Rows(table, kind, uuids));
+            DataTable clip = LocalDB.ToTable(table, Rows(table, kind, uuids));
+            new DataSet().Tables.Add(clip);
+            foreach (Type child in Kinds.Skip(Array.IndexOf(Kinds, kind) + 1).Where(c => kind == typeof(EPlan) || kind == typeof(EGroup)))
+            {
+                // 推广组按复制了的计划，关键词、创意按复制了的推广组选取
+                Type parent = child == typeof(EGroup) ? typeof(EPlan) : typeof(EGroup);
+                HashSet<string> ids = new HashSet<string>(clip.DataSet.Tables[parent.Name].Rows.Cast<DataRow>().Select(r => r[IdColumn(parent)].ToString()));
+                MyDataTable rows = Table(key, child);
+                clip.DataSet.Tables.Add(LocalDB.ToTable(rows, rows.Select().Where(r => ids.Contains(r[IdColumn(parent)].ToString()) && Convert.ToInt32(r[OnlineType]) != (int)QH360Enum.OnlineType.删除)));
+            }
+            return clip;
         }
 
         /// <summary>
         /// 把复制的行作为新增行粘贴：计划粘贴到账户，推广组粘贴到计划，关键词和创意粘贴到推广组；
         /// 新行的标识为新 GUID，360 ID 为 0，报表数据清零。目标计划或推广组未选定或尚未上传（ID 不大于 0）时不粘贴，返回 0。
+        /// 一并复制的下级行跟着粘贴：新的计划、推广组用导入那样的临时负数 ID，其下的行按它关联，上传时改指向新 ID。
         /// </summary>
         public static int Paste(DBKey key, DataTable clip, long accountId, long planId, long groupId)
         {
@@ -241,6 +254,19 @@ namespace Elrotix.Bll.QH360
             {
                 return 0;
             }
+            // 复制的计划、推广组（ID 列名 + ID）→ 新行的临时 ID
+            Dictionary<string, long> ids = new Dictionary<string, long>();
+            foreach (DataTable part in clip.DataSet.Tables)
+            {
+                Paste(key, part, ids, accountId, planId, groupId);
+            }
+            return clip.Rows.Count;
+        }
+
+        private static void Paste(DBKey key, DataTable clip, Dictionary<string, long> ids, long accountId, long planId, long groupId)
+        {
+            Type kind = Kinds.First(k => k.Name == clip.TableName);
+            bool inGroup = kind == typeof(EKeyWord) || kind == typeof(ECreative);
             MyDataTable table = Table(key, kind);
             lock (table.Table)
             {
@@ -252,19 +278,20 @@ namespace Elrotix.Bll.QH360
                         row[column.ColumnName] = source[column];
                     }
                     row[UuidColumn(kind)] = MyTools.NewGuid();
-                    row[IdColumn(kind)] = 0L;
+                    row[IdColumn(kind)] = inGroup ? 0L : (ids[IdColumn(kind) + source[IdColumn(kind)]] = AccountImport.NewId(table, IdColumn(kind)));
                     row[OnlineType] = (int)QH360Enum.OnlineType.新增;
+                    long id;
                     if (kind == typeof(EPlan))
                     {
                         row[EPlan.AccountId.ToString()] = accountId;
                     }
                     else
                     {
-                        row[EGroup.PlanId.ToString()] = planId;
+                        row[EGroup.PlanId.ToString()] = ids.TryGetValue(EGroup.PlanId.ToString() + source[EGroup.PlanId.ToString()], out id) ? id : planId;
                     }
                     if (inGroup)
                     {
-                        row[EGroup.GroupId.ToString()] = groupId;
+                        row[EGroup.GroupId.ToString()] = ids.TryGetValue(EGroup.GroupId.ToString() + source[EGroup.GroupId.ToString()], out id) ? id : groupId;
                     }
                     foreach (string column in ReportColumns.Where(c => table.Table.Columns.Contains(c)))
                     {
@@ -274,11 +301,10 @@ namespace Elrotix.Bll.QH360
                 }
             }
             LocalDB.Save(table);
-            return clip.Rows.Count;
         }
 
         /// <summary>
-        /// 删除：行标记为删除，上传时删除；新增的行直接去掉
+        /// 删除：行标记为删除，上传时删除；新增的行连同其下新增的行直接去掉
         /// </summary>
         public static void Delete(DBKey key, Type kind, IEnumerable<string> uuids)
         {
@@ -289,6 +315,7 @@ namespace Elrotix.Bll.QH360
                 {
                     if (Convert.ToInt32(row[OnlineType]) == (int)QH360Enum.OnlineType.新增)
                     {
+                        DeleteNewChildren(key, kind, row);
                         row.Delete();
                     }
                     else
@@ -301,7 +328,7 @@ namespace Elrotix.Bll.QH360
         }
 
         /// <summary>
-        /// 还原：行回到下载（或上次上传）时的内容，新增的行去掉
+        /// 还原：行回到下载（或上次上传）时的内容，新增的行连同其下新增的行去掉
         /// </summary>
         public static void Restore(DBKey key, Type kind, IEnumerable<string> uuids)
         {
@@ -310,10 +337,26 @@ namespace Elrotix.Bll.QH360
             {
                 foreach (DataRow row in Rows(table, kind, uuids))
                 {
+                    DeleteNewChildren(key, kind, row);
                     row.RejectChanges();
                 }
             }
             LocalDB.Save(table);
+        }
+
+        /// <summary>
+        /// 新增的计划、推广组：去掉其下按它的临时 ID 关联的行（都是新增的）
+        /// </summary>
+        private static void DeleteNewChildren(DBKey key, Type kind, DataRow row)
+        {
+            if ((kind == typeof(EPlan) || kind == typeof(EGroup)) && Convert.ToInt32(row[OnlineType]) == (int)QH360Enum.OnlineType.新增)
+            {
+                string id = row[IdColumn(kind)].ToString();
+                foreach (Type child in Kinds.Skip(Array.IndexOf(Kinds, kind) + 1))
+                {
+                    LocalDB.Delete(Table(key, child), r => r[IdColumn(kind)].ToString() == id);
+                }
+            }
         }
 
         private static List<DataRow> Rows(MyDataTable table, Type kind, IEnumerable<string> uuids)

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.ComponentModel;
 using Elrotix.Model.Enum.Base;
 
 namespace Elrotix.Model.ImportExport
@@ -88,7 +89,7 @@ namespace Elrotix.Model.ImportExport
     /// <summary>
     /// 导出树的计划
     /// </summary>
-    public class PlanModel
+    public class PlanModel : INotifyPropertyChanged
     {
         private bool isChecked = true;
 
@@ -118,15 +119,20 @@ namespace Elrotix.Model.ImportExport
                 {
                     group.IsChecked = value;
                 }
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("IsChecked"));
             }
         }
+
+        public event PropertyChangedEventHandler PropertyChanged;
     }
 
     /// <summary>
     /// 导出树的推广组
     /// </summary>
-    public class GroupModel
+    public class GroupModel : INotifyPropertyChanged
     {
+        private bool isChecked;
+
         public GroupModel()
         {
             IsChecked = true;
@@ -138,6 +144,16 @@ namespace Elrotix.Model.ImportExport
 
         public PlanModel Parent { get; set; }
 
-        public bool IsChecked { get; set; }
+        public bool IsChecked
+        {
+            get { return isChecked; }
+            set
+            {
+                isChecked = value;
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("IsChecked"));
+            }
+        }
+
+        public event PropertyChangedEventHandler PropertyChanged;
     }
 }

@@ -64,7 +64,7 @@ namespace Elrotix.Bll.ImportExport.QH360
     }
 
     /// <summary>
-    /// 360推广 CSV 的导入列：与全部导出列相同（状态、质量度只读，导入时不写）
+    /// 360推广 CSV 的导入列：与全部导出列相同（状态、质量度、创意描述2、显示URL只读，导入时不写）
     /// </summary>
     public static class QH360ImportColumnsAdapter
     {

@@ -64,6 +64,7 @@ namespace Miredor.SoftWare.WPF.Control.QH360
             control.Record_Filter.FilterViewCloseEvent += (d, e) =>
             {
                 AppData.ViewFilterList.Clear();
+                kind = words.Count > 0 ? KindOf(tab) : NaturalKind();
                 Reload();
             };
             control.Record_Filter.FilterReportCloseEvent += (d, e) =>
@@ -180,13 +181,14 @@ namespace Miredor.SoftWare.WPF.Control.QH360
         }
 
         /// <summary>
-        /// 查询视图（条件在 AppData.ViewFilterList）；args.SearchTextString 为视图名
+        /// 查询视图（条件在 AppData.ViewFilterList）：像搜索一样列出它选出的关键词；args.SearchTextString 为视图名
         /// </summary>
         public void ViewFilterEventQS360(BaseEnum.NacigateState state, NavigateEventArgs args)
         {
             viewName = args.SearchTextString;
             if (state == BaseEnum.NacigateState.推广管理)
             {
+                kind = typeof(EKeyWord);
                 Reload();
             }
         }
@@ -495,7 +497,7 @@ namespace Miredor.SoftWare.WPF.Control.QH360
         {
             control.Record_Filter.FilterTextContext = words.Count > 0 ? "搜索：" + string.Join("，", words) + (exact ? "（精确）" : string.Empty) : null;
             control.Record_Filter.FilterLabelContext = words.Count > 0 ? "栏目：" + tab.GetAttachBinderData() : null;
-            control.Record_Filter.FilterViewContext = AppData.ViewFilterList.Count > 0 ? "视图：" + viewName : null;
+            control.Record_Filter.FilterViewContext = AppData.ViewFilterList.Count > 0 && kind == typeof(EKeyWord) ? "视图：" + viewName : null;
             control.Record_Filter.FilterReportContext = reportText;
         }
 
