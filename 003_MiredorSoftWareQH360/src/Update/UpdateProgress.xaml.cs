@@ -116,7 +116,10 @@ namespace Miredor.SoftWare.QH360.Update
                         MyState.CompleteHandle = new AutoResetEvent(false);
                         MyState.ReadHandle = new AutoResetEvent(false);
                         MyState.HttpStream.BeginRead(MyState.Buffer, 0, MyState.BufferSize, new AsyncCallback(DownReadCallBack), MyState);
-                        MyState.CompleteHandle.WaitOne();
+                        // 每读到一块 ReadHandle 发一次信号，两分钟没有信号就算断网
+                        int signaled;
+                        while ((signaled = WaitHandle.WaitAny(new WaitHandle[] { MyState.CompleteHandle, MyState.ReadHandle }, new TimeSpan(0, 2, 0))) == 1) { }
+                        Isnet = signaled == 0;
                     }
                 }
                 myReq.Abort();
@@ -162,14 +165,8 @@ namespace Miredor.SoftWare.QH360.Update
 
 
                     Array.Clear(state.Buffer, 0, state.BufferSize);
-                    state.HttpStream.BeginRead(state.Buffer, 0, state.BufferSize, new AsyncCallback(DownReadCallBack), state);
-
-                    if (!state.ReadHandle.WaitOne(new TimeSpan(0, 2, 0), true))
-                    {
-                        Isnet = false;
-                        state.CompleteHandle.Set();
-                    }
-
+                    // 已缓冲的读取会同步完成、当场调用回调：放到线程池里开始，回调就不会一层套一层
+                    ThreadPool.QueueUserWorkItem(o => state.HttpStream.BeginRead(state.Buffer, 0, state.BufferSize, new AsyncCallback(DownReadCallBack), state));
                 }
             }
             catch (Exception e)
