@@ -233,8 +233,8 @@ namespace Miredor.SoftWare.QH360.MyControl.Bidding
             MyDataTable biddings = BBidding.Table(BBidding.BiddingKey);
             foreach (EBidding column in BiddingColumns)
             {
-                // 竞价模式以枚举显示（ConverterBiddingWays 只认枚举）
-                table.Columns.Add(column.ToString(), column == EBidding.Ways ? typeof(EBiddingWays) : biddings.Table.Columns[column.ToString()].DataType);
+                // 竞价模式列存枚举本身（列类型为 object；枚举类型的列会存成 int，而 ConverterBiddingWays 只认枚举）
+                table.Columns.Add(column.ToString(), column == EBidding.Ways ? typeof(object) : biddings.Table.Columns[column.ToString()].DataType);
             }
             table.Columns.Add(EBiddingRules.Type.ToString(), typeof(int));
             Dictionary<string, DataRow> biddingByKeyword = LocalDB.Query(biddings, LocalDB.Where(EBidding.AccountID, key.Key), null)
