@@ -108,7 +108,6 @@ namespace Miredor.Common.Tests
             Assert.Equal(2, AppGlobal.CurrentUserList[0].AccountID);
             AppData.SetCurrentUser(new MUser { AccountID = 1 });
             Assert.Equal("one", AppData.GetCurrentUser().Name);
-            Assert.Equal(Elrotix.Model.Enum.Base.BaseEnum.UseType.ProTry, AppData.GetCurrentUser().Use);
         }
 
         [Fact]

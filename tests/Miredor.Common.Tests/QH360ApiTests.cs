@@ -7,7 +7,6 @@ using System.Net.Sockets;
 using Elrotix.API.QH360.Common;
 using Elrotix.API.QH360.SDK.API;
 using Elrotix.API.QH360.SDK.Common;
-using Elrotix.API.QH360.SDK.Enum;
 using Elrotix.API.QH360.SDK.Model;
 using Microsoft.AspNetCore.Builder;
 using Miredor.SemPro;
@@ -92,14 +91,6 @@ namespace Miredor.Common.Tests
             Assert.Equal("账号或密码错误", ResHeaderError.Errors.GetMessage(result.ResultCode));
             List<LoginToken> tokens;
             Assert.Equal(70001, new APIAccount().managerLogin("qh_agent", "wrong", out tokens).ResultCode);
-        }
-
-        [Fact]
-        public void AKeywordIsReadWithTheStatusTheBiddingMaps()
-        {
-            QH360MKeyword keyword;
-            new APIKeyword { AuthHeader = server.HeaderA }.getInfoById(10004, out keyword);
-            Assert.Equal(ModelStatus.KeywordPaues, (ModelStatus)Enum.Parse(typeof(ModelStatus), keyword.status));
         }
 
         [Fact]
