@@ -78,11 +78,10 @@ namespace Pro.SoftWare.Control
 
                 if (val != null)
                 {
-                    // The value is round-tripped through ToString and int.Parse, so a null value
-                    // or non-integer text throws here; for example an enum value 2 or the string
-                    // "12" both work.
+                    // The value goes through Convert.ToInt32, so an enum value such as
+                    // OnlineType.新增 or the string "12" both work; non-integer text throws here.
                     var starval = val.GetValue(this.DataContext, null);
-                    this.StarValue = int.Parse(starval.ToString());
+                    this.StarValue = Convert.ToInt32(starval);
                 }
             }
         }

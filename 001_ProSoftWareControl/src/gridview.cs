@@ -270,7 +270,7 @@ namespace Miredor.SoftWare.WPF.Control
             if (_routedkeyevent != null)
             {
                 RoutedKeyEventArgs lrke = new RoutedKeyEventArgs();
-                lrke.Gesture = new KeyGesture(Key.Delete, ModifierKeys.None);
+                lrke.Gesture = new KeyGesture(Key.Delete, ModifierKeys.Control);
                 _routedkeyevent(sender, lrke);
             }
         }

@@ -26,8 +26,9 @@ namespace Pro.SoftWare.Control.Validate
             obj.SetValue(IsDigitalTextProperty, value);
         }
         /// <summary>
-        /// Acts only on TextBox targets and only when the value becomes true. It adds key and text
-        /// handlers; a value of false attaches nothing.
+        /// Acts only on TextBox targets. The key and text handlers are taken off first, then added
+        /// again only when the value becomes true, so false turns the filter off and true never
+        /// attaches a second pair.
         /// </summary>
         protected static void OnIsDigitalTextChanged(DependencyObject d,
         DependencyPropertyChangedEventArgs e)
@@ -41,6 +42,8 @@ namespace Pro.SoftWare.Control.Validate
             }
             bool? value = ((System.Boolean)e.NewValue);
 
+            tb.KeyDown -= tb_KeyDown;
+            tb.TextChanged -= tb_TextChanged;
             if (!value.Value)
             {
                 return;
