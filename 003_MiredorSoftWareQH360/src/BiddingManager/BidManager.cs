@@ -91,7 +91,7 @@ namespace Miredor.SoftWare.QH360.BiddingManager
                     return;
                 }
                 //已运行任务加一
-                RunningTask_DefaultRule++;
+                Interlocked.Increment(ref RunningTask_DefaultRule);
                 runTask.Tag = false;
                 // Ways filter for this pool: Days and the enum default value.
                 System.Threading.ThreadPool.QueueUserWorkItem(new WaitCallback(RunTaskThreadPoolCallback), runTask);
@@ -130,7 +130,7 @@ namespace Miredor.SoftWare.QH360.BiddingManager
                     return;
                 }
                 //已运行任务加一
-                RunningTask_RealRule++;
+                Interlocked.Increment(ref RunningTask_RealRule);
                 runTask.Tag = true;
                 System.Threading.ThreadPool.QueueUserWorkItem(new WaitCallback(RunTaskThreadPoolCallback), runTask);
             }
@@ -151,121 +151,130 @@ namespace Miredor.SoftWare.QH360.BiddingManager
         private void RunTaskThreadPoolCallback(object state)
         {
             MRunTask runTask = (MRunTask)state;
-            // Local and service sleep both use the same user-configured change interval.
-            BidTemplate templateBidding = new BidTemplate(dbType, new BiddingQH360Instance(), new MBidSleep()
-            {   
-                LocalSleep = Properties.Settings.Default.ChangeInterval,
-                ServiceSleep = Properties.Settings.Default.ChangeInterval
-            });
-            ECompleteStatus completedStatus = templateBidding.RunBidTask(runTask);
-            MBidding model = new MBidding();
-            model.Biddinguuid = templateBidding.RunTask.Bidding.Biddinguuid;
-            model.KeywordStatus = templateBidding.RunTask.KeywordStatus;
-            // Daily modes (Days and -1) pause after a run; other modes keep pause 0 and get a next
-            // task scheduled.
-            if ((templateBidding.RunTask.Bidding.Ways == EBiddingWays.Days) || templateBidding.RunTask.Bidding.Ways == (EBiddingWays)(-1))
+            try
             {
-                //模式：按日。暂停时间由任务返回的状态值决定
-                model.BiddingPause = (EBiddingPause)1;
-            }
-            EBiddingStatus biddingStatus = EBiddingStatus.Normal;
-            switch (completedStatus)
-            {
-                case ECompleteStatus.ExecuteIsSuccess:
-                    biddingStatus = EBiddingStatus.Normal;
-                    break;
-                case ECompleteStatus.TimeIsUp:
-                    biddingStatus = EBiddingStatus.DayEnd;
-                    break;
-                case ECompleteStatus.BiddingIsEnd:
-                    biddingStatus = EBiddingStatus.End;
-                    break;
-                default:
-                    biddingStatus = EBiddingStatus.WaitStart;
-                    break;
-            }
-            model.BiddingStatus = biddingStatus;
-            BManager.ICommand_BiddingUpdate(dbType, model);
-
-            //更新推广暂停时间。（24小时制）
-            // 显示保存的暂停与状态：运行期间用户暂停的竞价保持暂停
-            MBidding stored = BBidding.GetMBidding(BBidding.BiddingKey, model.Biddinguuid) ?? model;
-            BTask.UpdateTaskALLStateAndPause(runTask.Bidding.Biddinguuid, stored.BiddingStatus, stored.BiddingPause);
-            //更新任务状态
-            MTask task = new MTask();
-            task.Taskuuid = runTask.Task.Taskuuid;
-            task.Status = completedStatus;
-            task.EndTime = DateTime.Now;
-            BManager.ICommand_TaskUpdate(dbType, task);
-            // Pause 0 means bidding continues, so the next run is queued, for example 10 minutes
-            // after now when ScheduleInterval is 10.
-            if (model.BiddingPause ==(EBiddingPause)0)
-            {
-                //创建下次任务
-                MTask task2 = new MTask();
-                //任务时间间隔是任务执行完成后的时间加上调度周期
-                DateTime? dt = DateTime.Now.AddMinutes((double)templateBidding.RunTask.Rule.ScheduleInterval);
-                //在实时竞价的开启时段内。获取下一次开启时间
-                if ((templateBidding.RunTask.Bidding.OptHours != null))
+                // Local and service sleep both use the same user-configured change interval.
+                BidTemplate templateBidding = new BidTemplate(dbType, new BiddingQH360Instance(), new MBidSleep()
+                {   
+                    LocalSleep = Properties.Settings.Default.ChangeInterval,
+                    ServiceSleep = Properties.Settings.Default.ChangeInterval
+                });
+                ECompleteStatus completedStatus = templateBidding.RunBidTask(runTask);
+                MBidding model = new MBidding();
+                model.Biddinguuid = templateBidding.RunTask.Bidding.Biddinguuid;
+                model.KeywordStatus = templateBidding.RunTask.KeywordStatus;
+                // Daily modes (Days and -1) pause after a run; other modes keep pause 0 and get a next
+                // task scheduled.
+                if ((templateBidding.RunTask.Bidding.Ways == EBiddingWays.Days) || templateBidding.RunTask.Bidding.Ways == (EBiddingWays)(-1))
                 {
-                    // With operating hours set, the next start moves into the allowed window; a
-                    // null result means no slot remains and no task is inserted.
-                    dt = templateBidding.RunTask.Bidding.OptHours.GetBeginTime(templateBidding.RunTask.Bidding.StartDate, templateBidding.RunTask.Bidding.EndDate, (DateTime)dt.Value);
+                    //模式：按日。暂停时间由任务返回的状态值决定
+                    model.BiddingPause = (EBiddingPause)1;
                 }
-                else
+                EBiddingStatus biddingStatus = EBiddingStatus.Normal;
+                switch (completedStatus)
                 {
-                    task2.BeginTime = (DateTime)dt.Value;
+                    case ECompleteStatus.ExecuteIsSuccess:
+                        biddingStatus = EBiddingStatus.Normal;
+                        break;
+                    case ECompleteStatus.TimeIsUp:
+                        biddingStatus = EBiddingStatus.DayEnd;
+                        break;
+                    case ECompleteStatus.BiddingIsEnd:
+                        biddingStatus = EBiddingStatus.End;
+                        break;
+                    default:
+                        biddingStatus = EBiddingStatus.WaitStart;
+                        break;
                 }
+                model.BiddingStatus = biddingStatus;
+                BManager.ICommand_BiddingUpdate(dbType, model);
 
-                if (dt.HasValue)
+                //更新推广暂停时间。（24小时制）
+                // 显示保存的暂停与状态：运行期间用户暂停的竞价保持暂停
+                MBidding stored = BBidding.GetMBidding(BBidding.BiddingKey, model.Biddinguuid) ?? model;
+                BTask.UpdateTaskALLStateAndPause(runTask.Bidding.Biddinguuid, stored.BiddingStatus, stored.BiddingPause);
+                //更新任务状态
+                MTask task = new MTask();
+                task.Taskuuid = runTask.Task.Taskuuid;
+                task.Status = completedStatus;
+                task.EndTime = DateTime.Now;
+                BManager.ICommand_TaskUpdate(dbType, task);
+                // Pause 0 means bidding continues, so the next run is queued, for example 10 minutes
+                // after now when ScheduleInterval is 10.
+                if (model.BiddingPause ==(EBiddingPause)0)
                 {
-                    task2.Taskuuid = Elrotix.Common.MyTools.NewGuid();
-                    task2.Biddinguuid = templateBidding.RunTask.Bidding.Biddinguuid;
-                    task2.Count = 0;
-                    task2.BeginTime = (DateTime)dt.Value;
-                    // Each task stays valid for one day after it starts.
-                    task2.EndTime = task2.BeginTime.AddDays(1);
-                    task2.Priority = 1;
-                    task2.Status = ECompleteStatus.None;
-                    BManager.ICommand_TaskInsert(dbType, task2);
-                }
-            }
-
-            if ((templateBidding.TheLastADPostion != null) )
-            {
-                double backPrice = templateBidding.TheLastADPostion.Price;
-                // Only a changed price of at least 0.3 is written back to the local keyword list.
-                if ((backPrice != templateBidding.OriginalPrice) && (backPrice >= 0.3))
-                { 
-                    //采用返回的价格更新本地列表
-                    Elrotix.Model.DBKey key = new Elrotix.Model.DBKey()
+                    //创建下次任务
+                    MTask task2 = new MTask();
+                    //任务时间间隔是任务执行完成后的时间加上调度周期
+                    DateTime? dt = DateTime.Now.AddMinutes((double)templateBidding.RunTask.Rule.ScheduleInterval);
+                    //在实时竞价的开启时段内。获取下一次开启时间
+                    if ((templateBidding.RunTask.Bidding.OptHours != null))
                     {
-                        Key = runTask.Bidding.AccountId.ToString(),
-                        Type = Elrotix.Model.DBType.QH360
-                    };
-                    MKeyWord keyword = Elrotix.Bll.QH360.BKeyWord.GetMKeyWord(key, runTask.Bidding.KeywordId, new EKeyWord[1]);
-                    if ((keyword != null))
+                        // With operating hours set, the next start moves into the allowed window; a
+                        // null result means no slot remains and no task is inserted.
+                        dt = templateBidding.RunTask.Bidding.OptHours.GetBeginTime(templateBidding.RunTask.Bidding.StartDate, templateBidding.RunTask.Bidding.EndDate, (DateTime)dt.Value);
+                    }
+                    else
                     {
-                        Elrotix.Bll.QH360.BKeyWord.Update(key, new MKeyWord()
+                        task2.BeginTime = (DateTime)dt.Value;
+                    }
+
+                    if (dt.HasValue)
+                    {
+                        task2.Taskuuid = Elrotix.Common.MyTools.NewGuid();
+                        task2.Biddinguuid = templateBidding.RunTask.Bidding.Biddinguuid;
+                        task2.Count = 0;
+                        task2.BeginTime = (DateTime)dt.Value;
+                        // Each task stays valid for one day after it starts.
+                        task2.EndTime = task2.BeginTime.AddDays(1);
+                        task2.Priority = 1;
+                        task2.Status = ECompleteStatus.None;
+                        BManager.ICommand_TaskInsert(dbType, task2);
+                    }
+                }
+
+                if ((templateBidding.TheLastADPostion != null) )
+                {
+                    double backPrice = templateBidding.TheLastADPostion.Price;
+                    // Only a changed price of at least 0.3 is written back to the local keyword list.
+                    if ((backPrice != templateBidding.OriginalPrice) && (backPrice >= 0.3))
+                    { 
+                        //采用返回的价格更新本地列表
+                        Elrotix.Model.DBKey key = new Elrotix.Model.DBKey()
                         {
-                            KeyWorduuid = keyword.KeyWorduuid,
-                            Price = backPrice,
-                            PriceBackup = backPrice,
-                            PriceTag = Elrotix.Model.Enum.QH360Enum.ColumnState.Not
-                        }, null, true);
+                            Key = runTask.Bidding.AccountId.ToString(),
+                            Type = Elrotix.Model.DBType.QH360
+                        };
+                        MKeyWord keyword = Elrotix.Bll.QH360.BKeyWord.GetMKeyWord(key, runTask.Bidding.KeywordId, new EKeyWord[1]);
+                        if ((keyword != null))
+                        {
+                            Elrotix.Bll.QH360.BKeyWord.Update(key, new MKeyWord()
+                            {
+                                KeyWorduuid = keyword.KeyWorduuid,
+                                Price = backPrice,
+                                PriceBackup = backPrice,
+                                PriceTag = Elrotix.Model.Enum.QH360Enum.ColumnState.Not
+                            }, null, true);
+                        }
                     }
                 }
             }
-
-            // Releases the slot taken by whichever scheduler queued this task. If anything above
-            // throws, the slot is never released.
-            if ((bool)runTask.Tag == true)
+            catch (Exception ext)
             {
-                this.RunningTask_RealRule--;
+                MyLog.BiddingAd.Print.Error("执行账户竞价任务", ext);
             }
-            else
+            finally
             {
-                this.RunningTask_DefaultRule--;
+                // Releases the slot taken by whichever scheduler queued this task, also when
+                // anything above throws.
+                if ((bool)runTask.Tag == true)
+                {
+                    Interlocked.Decrement(ref this.RunningTask_RealRule);
+                }
+                else
+                {
+                    Interlocked.Decrement(ref this.RunningTask_DefaultRule);
+                }
             }
         }
     }

@@ -339,15 +339,10 @@ namespace Miredor.SoftWare.QH360.BiddingManager
                 // The API takes the region as text, so the region code is converted first.
                 string regionstr = BiddingAdRegions.GetRegionText(region);
 
-                // This rank query does not take the per-account lock that the other calls use.
-                api.AuthHeader = BiddingToken.GetAuthHeaderQH360(accountid);
-                if (api.AuthHeader == null)
-                {
-                    return null;
-                }
-                Result result = api.realTimeQueryResult(regionstr, keyword, out model);
-                // One token refresh and one retry, as in the status checks.
-                if (IsAPIAuthHeaderError(result, accountid))
+                // Same per-account lock as the other calls, so the token is read and refreshed
+                // one call at a time.
+                Result result = null;
+                lock (BiddingToken.GetAccountLock(accountid))
                 {
                     api.AuthHeader = BiddingToken.GetAuthHeaderQH360(accountid);
                     if (api.AuthHeader == null)
@@ -355,6 +350,16 @@ namespace Miredor.SoftWare.QH360.BiddingManager
                         return null;
                     }
                     result = api.realTimeQueryResult(regionstr, keyword, out model);
+                    // One token refresh and one retry, as in the status checks.
+                    if (IsAPIAuthHeaderError(result, accountid))
+                    {
+                        api.AuthHeader = BiddingToken.GetAuthHeaderQH360(accountid);
+                        if (api.AuthHeader == null)
+                        {
+                            return null;
+                        }
+                        result = api.realTimeQueryResult(regionstr, keyword, out model);
+                    }
                 }
 
                 if (result.Failures != null || model == null)

@@ -25,23 +25,26 @@ namespace Miredor.SoftWare.QH360.BiddingManager
         {
             try
             {
-                if (MyAccountAuth.ContainsKey(AccountID))
+                lock (MyAccountAuth)
                 {
+                    if (MyAccountAuth.ContainsKey(AccountID))
+                    {
+                        return MyAccountAuth[AccountID];
+                    }
+                    MyAuthHeader myheader = AppGlobal.GetAuthHeaderQH360(AccountID);
+                    if (myheader==null)
+                    {
+                         throw new Exception("对应账户授权数据不存在，账号："+AccountID.ToString());
+                    }
+                    //增加应用ID号
+                    myheader.appId = AppData.TokenConfig.AppId;
+                    MyAccountAuth[AccountID] = myheader.ToPostHeaders();
+                    if (string.IsNullOrEmpty(MyAccountAuth[AccountID].accessToken))
+                    {
+                        MyAccountAuth[AccountID].accessToken = Elrotix.Common.MyTools.NewGuid();
+                    }
                     return MyAccountAuth[AccountID];
                 }
-                MyAuthHeader myheader = AppGlobal.GetAuthHeaderQH360(AccountID);
-                if (myheader==null)
-                {
-                     throw new Exception("对应账户授权数据不存在，账号："+AccountID.ToString());
-                }
-                //增加应用ID号
-                myheader.appId = AppData.TokenConfig.AppId;
-                MyAccountAuth[AccountID] = myheader.ToPostHeaders();
-                if (string.IsNullOrEmpty(MyAccountAuth[AccountID].accessToken))
-                {
-                    MyAccountAuth[AccountID].accessToken = Elrotix.Common.MyTools.NewGuid();
-                }
-                return MyAccountAuth[AccountID];
             }
             catch (Exception ex)
             {
@@ -76,8 +79,9 @@ namespace Miredor.SoftWare.QH360.BiddingManager
 
                 if (ManagerTokenFresh.FreshTokenSet(o_User,true) == false)
                 {
-                    MyAccountAuth[AccountID] = null;
-                    return MyAccountAuth[AccountID];
+                    // 不缓存空值：下次 GetAuthHeaderQH360 重新读取账户授权
+                    ReSetAccount(AccountID);
+                    return null;
                 }
 
                 MyAuthHeader myheader = new MyAuthHeader();
@@ -85,9 +89,11 @@ namespace Miredor.SoftWare.QH360.BiddingManager
                 myheader.apiKey = AppData.TokenConfig.AppKey;
                 myheader.sessionToken = o_User.SessionToken;
                 myheader.appId = AppData.TokenConfig.AppId;
-                MyAccountAuth[AccountID] = myheader.ToPostHeaders();
-
-                return MyAccountAuth[AccountID];
+                lock (MyAccountAuth)
+                {
+                    MyAccountAuth[AccountID] = myheader.ToPostHeaders();
+                    return MyAccountAuth[AccountID];
+                }
             }
             catch (Exception ex)
             {
@@ -101,9 +107,12 @@ namespace Miredor.SoftWare.QH360.BiddingManager
         /// <param name="AccountID"></param>
         public static void ReSetAccount(long AccountID)
         {
-            if (MyAccountAuth.ContainsKey(AccountID))
+            lock (MyAccountAuth)
             {
-                MyAccountAuth.Remove(AccountID);
+                if (MyAccountAuth.ContainsKey(AccountID))
+                {
+                    MyAccountAuth.Remove(AccountID);
+                }
             }
         }
 
@@ -114,11 +123,14 @@ namespace Miredor.SoftWare.QH360.BiddingManager
         /// <returns></returns>
         public static object GetAccountLock(long AccountID)
         {
-            if (!LockAccount.ContainsKey(AccountID))
+            lock (LockAccount)
             {
-                LockAccount[AccountID] = "AccountLock" + AccountID;
+                if (!LockAccount.ContainsKey(AccountID))
+                {
+                    LockAccount[AccountID] = "AccountLock" + AccountID;
+                }
+                return LockAccount[AccountID];
             }
-            return LockAccount[AccountID];
         }
     }
 

@@ -41,10 +41,9 @@ namespace Miredor.SoftWare.QH360.Converter
             }
             catch (Exception ex)
             {
-                // A failed conversion is logged and then shown as the Online label, so bad data is
-                // displayed as online instead of blank.
+                // A failed conversion is logged and then shown blank, not as a status it is not.
                 MyLog.Windows.Print.Error(ex);
-                return EBiddingStatus.Online.GetAttachBinderData();
+                return string.Empty;
             }
         }
         /// <summary>
@@ -116,9 +115,8 @@ namespace Miredor.SoftWare.QH360.Converter
             catch (Exception ex)
             {
                 MyLog.Windows.Print.Error(ex);
-                // The fallback returns the Online label text, not a Style, so a failure hands a
-                // string to the style binding.
-                return EBiddingStatus.Online.GetAttachBinderData();
+                // A failure gives no style, as an unstyled status does.
+                return null;
             }
         }
 
@@ -175,9 +173,8 @@ namespace Miredor.SoftWare.QH360.Converter
             catch (Exception ex)
             {
                 MyLog.Windows.Print.Error(ex);
-                // As in the other style converter, the catch returns label text rather than a
-                // Style.
-                return EBiddingStatus.Online.GetAttachBinderData();
+                // As in the other style converter, a failure gives no style.
+                return null;
             }
         }
 

@@ -409,12 +409,12 @@ namespace Miredor.SoftWare.QH360.NavigateControl
                 string tempstr = item.Trim();
                 if (tempstr.Length > 0)
                 {
-                    // The limit is measured in bytes of the system default code page, while the
-                    // cut is made in characters of the untrimmed line. For example, a 60-letter
-                    // ASCII line becomes its first 50 letters.
-                    if (System.Text.Encoding.Default.GetByteCount(tempstr) > 50)
+                    // The limit is measured in bytes of the system default code page, and the
+                    // trimmed line is cut a character at a time until it fits. For example, a
+                    // 60-letter ASCII line becomes its first 50 letters.
+                    while (System.Text.Encoding.Default.GetByteCount(tempstr) > 50)
                     {
-                        tempstr = item.Substring(0, Math.Min(50, item.Length));
+                        tempstr = tempstr.Substring(0, tempstr.Length - 1);
                     }
                     AppGlobal.CurrentNavigate.SearchText.Add(tempstr);
                     // Each keyword is prefixed with the separator, so the string begins with
@@ -647,7 +647,7 @@ namespace Miredor.SoftWare.QH360.NavigateControl
                     break;
                 }
                 string tag = item.Trim();
-                if (item.Length > 0)
+                if (tag.Length > 0)
                 {
                     _multiLineList.Add(tag);
                     str = str + AppInfo.IsNewLine + tag;

@@ -59,6 +59,8 @@ namespace Miredor.SoftWare.QH360.Update
             DownloadHeader.Background = TryFindResource("UpdateHead_Installing") as ImageBrush;
 
             MyThread = new Thread(new ParameterizedThreadStart(ThreadCall));
+            // 后台线程：关闭程序时不必等下载结束
+            MyThread.IsBackground = true;
             MyThread.Start("");
         }
 
@@ -119,7 +121,8 @@ namespace Miredor.SoftWare.QH360.Update
                         // 每读到一块 ReadHandle 发一次信号，两分钟没有信号就算断网
                         int signaled;
                         while ((signaled = WaitHandle.WaitAny(new WaitHandle[] { MyState.CompleteHandle, MyState.ReadHandle }, new TimeSpan(0, 2, 0))) == 1) { }
-                        Isnet = signaled == 0;
+                        // 读取回调出错时 Isnet 已置为 false
+                        Isnet = Isnet && signaled == 0;
                     }
                 }
                 myReq.Abort();
@@ -172,6 +175,9 @@ namespace Miredor.SoftWare.QH360.Update
             catch (Exception e)
             {
                 Console.WriteLine(e.Message);
+                // 读取或写入出错（如窗口关闭后写入已关闭的文件）：下载失败，不再等待
+                Isnet = false;
+                ((AsyncState)ar.AsyncState).CompleteHandle.Set();
             }
         }
 

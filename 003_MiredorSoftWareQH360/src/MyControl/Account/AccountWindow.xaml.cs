@@ -83,8 +83,8 @@ namespace Miredor.SoftWare.QH360.MyControl.Account
 
             if (user != null && !string.IsNullOrEmpty(user.AccessToken)) AccessToken = user.AccessToken;
             // No stored token for this account: the login dialog must succeed before it becomes
-            // current. The user lookup above can return null, and the success branch reads
-            // user.UserName and user.AccountID.
+            // current. The user lookup above can return null, so the success branch takes the
+            // name and ID from the selected row.
             if (string.IsNullOrEmpty(AccessToken))
             {//如果本地没有数据
                 LoginWindow win = new LoginWindow();
@@ -95,8 +95,8 @@ namespace Miredor.SoftWare.QH360.MyControl.Account
                 var tem = win.ShowDialog();
                 if (tem.Value)
                 {
-                    AppData.SetCurrentUser(new Elrotix.Model.LocalData.MUser() { Name = user.UserName, AccountID = user.AccountID });
-                    BiddingManager.BiddingToken.ReSetAccount(user.AccountID);//web 修改账户
+                    AppData.SetCurrentUser(new Elrotix.Model.LocalData.MUser() { Name = value.Name, AccountID = value.ID });
+                    BiddingManager.BiddingToken.ReSetAccount(value.ID);//web 修改账户
                     this.DialogResult = true;
                     Close();
                 }

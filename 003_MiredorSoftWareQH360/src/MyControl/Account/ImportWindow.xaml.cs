@@ -86,11 +86,10 @@ namespace Miredor.SoftWare.QH360.MyControl.Account
                 FileStream f;
                 try
                 {
-                    // Opening the file for writing and closing it at once checks only that the
-                    // path exists and is not locked or read-only; any failure is shown to the user
-                    // and the import stops before any parsing. Note that OpenWrite creates the
-                    // file when it is missing.
-                    f = File.OpenWrite(path);
+                    // Opening the file for reading and closing it at once checks only that the
+                    // path exists and can be read; any failure, such as a missing file, is shown
+                    // to the user and the import stops before any parsing.
+                    f = File.OpenRead(path);
                     f.Close();
                 }
                 catch (Exception ex)

@@ -317,6 +317,7 @@ namespace Miredor.SoftWare.QH360.MyControl.Bidding
 
         private int GetTimeMaxEnd()
         {
+            show_h1 = 0;
             foreach (var item in StackPanel_hours.Children)
             {
                 if (typeof(StackPanel) == item.GetType())
@@ -346,8 +347,8 @@ namespace Miredor.SoftWare.QH360.MyControl.Bidding
 
                     }
 
-                    // show_h1 keeps its value between clicks and only grows across rows here, so a
-                    // later start can never come before an earlier end already seen.
+                    // show_h1 starts from 0 on each click and only grows across rows here, so a
+                    // later start can never come before an earlier end of the rows now shown.
                     if (show_h1 < h2)
                     {
                         show_h1 = h2;

@@ -205,6 +205,7 @@ namespace Miredor.SoftWare.QH360.MyControl.Bidding
                 null, false);
             List<SqlSort> sortAll = new List<SqlSort>();
             BTask.GetTaskAll(_mAccountKey, whereAll, sortAll);
+            Control_RecordCount.RecordCountTextStr = BTask.TaskList.Count.ToString();
         }
 
         private void Button_StartSelft_Click(object sender, RoutedEventArgs e)

@@ -56,7 +56,7 @@ namespace Miredor.SoftWare.QH360.MyControl.Option
 
         private void FixedWindow_Loaded(object sender, RoutedEventArgs e)
         {
-            CheckBox_NextWarning.IsChecked = SettingOption.ConfigInfo.ExitWarning;
+            CheckBox_NextWarning.IsChecked = !SettingOption.ConfigInfo.ExitWarning;
             if (SettingOption.ConfigInfo.ExitType == BaseEnum.ExitType.ExitApp)
             {
                 RadioButton_Exit.IsChecked = true;

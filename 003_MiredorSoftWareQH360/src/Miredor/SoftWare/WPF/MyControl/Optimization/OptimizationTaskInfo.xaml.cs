@@ -333,11 +333,11 @@ namespace Miredor.SoftWare.WPF.MyControl.Optimization
                 // of the last row.
                 DateTime start = Elrotix.Common.MyConvert.ToDateTime(dtLog.Rows[0]["AddDate"]);
                 var dateText = start.ToString("yyyy年MM月dd日 HH时mm分ss秒");
-                if (dateText != "1753/1/1 0:00:00")
+                if (start > new DateTime(1753, 1, 1))
                     Label_StartTime.Content = dateText;
 
                 dateText = Elrotix.Common.MyConvert.ToDateTime(dtLog.Rows[dtLog.Rows.Count - 1]["Date"]).ToString("yyyy年MM月dd日 HH时mm分ss秒");
-                if (dateText != "0001/1/1 0:00:00")
+                if (dateText != DateTime.MinValue.ToString("yyyy年MM月dd日 HH时mm分ss秒"))
                     Label_EndTime.Content = dateText;
             }
             // The counter starts at 0, so rows are labelled "(第1次数据)", "1次数据", "2次数据" and so on.
