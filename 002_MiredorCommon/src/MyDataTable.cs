@@ -77,9 +77,8 @@ namespace Miredor.Common
             Monitor.Enter(lockObject = this.Table);
             try
             {
-                // Table is read again under the lock. If it was replaced after line 68, the query
-                // runs on the new table while the old one stays locked.
-                result = this.Table.Select();
+                // The query runs on the table that was locked, even if Table was replaced since.
+                result = ((DataTable)lockObject).Select();
             }
             finally
             {
@@ -94,7 +93,7 @@ namespace Miredor.Common
             Monitor.Enter(lockObject = this.Table);
             try
             {
-                result = this.Table.Select(filterExpression);
+                result = ((DataTable)lockObject).Select(filterExpression);
             }
             finally
             {
@@ -109,7 +108,7 @@ namespace Miredor.Common
             Monitor.Enter(lockObject = this.Table);
             try
             {
-                result = this.Table.Select(filterExpression, sort);
+                result = ((DataTable)lockObject).Select(filterExpression, sort);
             }
             finally
             {
@@ -124,7 +123,7 @@ namespace Miredor.Common
             Monitor.Enter(lockObject = this.Table);
             try
             {
-                result = this.Table.Select(filterExpression, sort, recordStates);
+                result = ((DataTable)lockObject).Select(filterExpression, sort, recordStates);
             }
             finally
             {
@@ -139,7 +138,7 @@ namespace Miredor.Common
             Monitor.Enter(lockObject = this.Table);
             try
             {
-                result = this.Table.Compute(expression, filter);
+                result = ((DataTable)lockObject).Compute(expression, filter);
             }
             finally
             {
