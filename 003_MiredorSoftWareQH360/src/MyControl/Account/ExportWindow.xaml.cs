@@ -133,8 +133,8 @@ namespace Miredor.SoftWare.QH360.MyControl.Account {
         
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void ProgressChanged(object sender, ProgressChangedEventArgs e) {
-            // ProgressPercentage carries the zero-based row index passed to ReportProgress, not a
-            // percentage. With 50 rows the last report reads 49 of 50.
+            // ProgressPercentage carries the number of rows written passed to ReportProgress, not a
+            // percentage. With 50 rows the last report reads 50 of 50.
             String text = String.Format("导出操作正在执行中(完成{0}条/共{1}条)...", e.ProgressPercentage, this.rowCount);
             this.load.SetText(text);
             this.load.SetProgressValue(Elrotix.Common.MyTools.MyToInt32(e.ProgressPercentage));
@@ -338,9 +338,9 @@ namespace Miredor.SoftWare.QH360.MyControl.Account {
                     builder.Remove(0, builder.Length);
                     foreach(DataColumn col in csva.Columns) {
                         string value = csva.Rows[i][col.ColumnName].ToString();
-                        // Fields are separated by tabs, yet quoting is triggered by quotes or
-                        // commas. Embedded quotes are doubled: a"b becomes "a""b".
-                        if(value.IndexOfAny(new char[] { '"', ',' }) != -1) {
+                        // Fields are separated by tabs; quoting is triggered by quotes, commas, tabs
+                        // or line breaks. Embedded quotes are doubled: a"b becomes "a""b".
+                        if(value.IndexOfAny(new char[] { '"', ',', '\t', '\r', '\n' }) != -1) {
                             value = String.Format("\"{0}\"", value.Replace("\"", "\"\""));
                         }
                         builder.Append(value);
@@ -350,9 +350,9 @@ namespace Miredor.SoftWare.QH360.MyControl.Account {
 
                     writer.WriteLine(builder);
                     
-                    // Reports the zero-based row index. This is the value ProgressChanged shows as
+                    // Reports the number of rows written. This is the value ProgressChanged shows as
                     // the count of finished rows.
-                    this.backgroundWorker.ReportProgress(i);
+                    this.backgroundWorker.ReportProgress(i + 1);
                 }
                 
             } catch(Exception eu) {
